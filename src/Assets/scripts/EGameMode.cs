@@ -1,0 +1,11 @@
+/*
+ * Game mode are incrementing.
+ **/
+
+public enum EGameMode
+{
+	splash,
+	menu,
+	game,
+	tutorial
+}

@@ -1,0 +1,4 @@
+using UnityEngine;
+
+public enum TextOrigin { TopLeft, TopRight, BottomLeft, BottomRight, Center};
+public enum TextUnits { Pixels, ScreenNormalized};

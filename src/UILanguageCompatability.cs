@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class UILanguageCompatability : MonoBehaviour {
+    public SystemLanguage m_ForLanguage;
+}
