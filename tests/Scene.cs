@@ -1,0 +1,85 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Builds, in code, just the objects a job looks up, as a scene would: inactive, fields set, then activated.
+static class Scene
+{
+	static int s_count;
+
+	public static void New()
+	{
+		Engine.Reset();
+		Input.SetMouseButton(0, false);
+		Screen.SetResolution(960, 640, true);
+		string dir = Path.Combine(Path.GetTempPath(), "bmx-tests", Environment.ProcessId + "-" + ++s_count);
+		Directory.CreateDirectory(dir);
+		Application.SetDevice(dir, SystemLanguage.English);
+		new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
+	}
+
+	public static GameObject Object(string name, Component parent = null)
+	{
+		var go = new GameObject(name);
+		if (parent == null) go.SetActive(false);
+		else go.transform.parent = parent.transform;
+		return go;
+	}
+
+	public static T Add<T>(string name, Component parent = null, Action<T> init = null) where T : Component
+	{
+		var c = Object(name, parent).AddComponent<T>();
+		if (init != null) init(c);
+		return c;
+	}
+
+	public static UIRootItem Page(string name) { return Page<UIRootItem>(name); }
+	public static T Page<T>(string name) where T : UIRootItem
+	{
+		return Add<T>(name, null, p => { p.m_editionRez = new Vector2(960, 640); });
+	}
+
+	public static T Item<T>(string name, Component parent, float x, float y, float w = 100, float h = 40, bool clickable = true) where T : UIBaseItem
+	{
+		return Add<T>(name, parent, i => {
+			i.m_localCoord = new Vector2(x, y);
+			i.m_clickable = clickable;
+			var area = i as UIArea;
+			if (area != null) { area.m_w = w; area.m_h = h; }
+			var image = i as UIImage;
+			if (image != null) image.m_image = new Texture2D((int)w, (int)h);
+			var text = i as UIText;
+			if (text != null) text.m_font = Font();
+		});
+	}
+
+	// A blank placeholder font: every printable ASCII glyph 10 px wide on a 20 px line.
+	public static BitmapFont Font()
+	{
+		var f = ScriptableObject.CreateInstance<BitmapFont>();
+		f.m_lineHeight = 20; f.m_scaleW = 256; f.m_scaleH = 256;
+		f.m_chars = new BitmapChar[95];
+		for (int i = 0; i < 95; ++i)
+			f.m_chars[i] = new BitmapChar { Id = 32 + i, Size = new Vector2(10, 20), XAdvance = 10, Position = new Vector2(i % 16 * 16, i / 16 * 20) };
+		f.m_pageTexture = new Texture2D(256, 256);
+		return f;
+	}
+
+	public static void Activate(params Component[] roots) { foreach (var r in roots) r.gameObject.SetActive(true); }
+
+	public static void Frames(int count) { Engine.RunFrames(count); }
+
+	// A press then a release at a point of the screen, in pixels from its top-left corner.
+	public static void Click(Vector2 pos)
+	{
+		Input.SetMousePosition(new Vector3(pos.x, Screen.height - pos.y, 0));
+		Input.SetMouseButton(0, true);
+		Engine.RunFrame();
+		Input.SetMouseButton(0, false);
+		Engine.RunFrame();
+	}
+	public static void Click(UIBaseItem item) { Click(item.ComputedRect.center); }
+}
