@@ -335,7 +335,7 @@ namespace Stockage
 			player.set_key("bike","wipe3");
 			player.set_marker("wipe3");
 			player.set_marker("rider body white");
-			player.set_key("biker","rider body white");
+			player.set_key("rider","rider body white");
 			player.set_counter("revival",3);
 			player.set_counter("teleport",3);
 			player.set_counter("superteleport",3);
