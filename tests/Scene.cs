@@ -21,6 +21,14 @@ static class Scene
 		new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
 	}
 
+	// The Game and Translate objects with the shipped inspector data (data/*.json), inactive.
+	public static Game Game()
+	{
+		var game = Add<Game>("Game", null, g => JsonUtility.FromJsonOverwrite(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data/Game.json")), g));
+		Add<Translate>("Translate", null, t => JsonUtility.FromJsonOverwrite(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data/Translate.json")), t)).gameObject.SetActive(true);
+		return game;
+	}
+
 	public static GameObject Object(string name, Component parent = null)
 	{
 		var go = new GameObject(name);
