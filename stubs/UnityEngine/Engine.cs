@@ -108,6 +108,7 @@ namespace UnityEngine
 			Application.s_levels.Clear();
 			Resources.s_assets.Clear();
 			Time.timeScale = 1f;
+			Time.s_levelLoadTime = Time.s_time;
 			Physics.gravity = new Vector3(0, -9.81f, 0);
 			AudioSource.s_played.Clear();
 		}

@@ -114,7 +114,6 @@ public class MenuShop : MonoBehaviour
                     else
                     {
                         pa.set_marker(good.Marker);
-                        pa.set_key("rider", good.productcode);
                     }
                 }
                 Game.Instance.cb_mission_spend(good.price);
