@@ -4,13 +4,17 @@
 // https /?service=set_score&user_id&secret&score       -> "OK" (score kept)
 // https /?service=fb_link&user_id&secret&fb_token      -> "token,expiry" (unix seconds; token and expiry kept)
 // https /?service=fb_unlink&user_id&secret             -> "OK" (link removed)
+// http(s) /picture/RRGGBB.png                          -> a 4x4 PNG of that colour (pictures for the Facebook friends)
 // Errors (unknown service, bad parameter, unknown id or wrong secret) answer a 4xx status, which WWW reports as its error.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
+using System.IO.Compression;
 using System.Net;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
@@ -62,9 +66,9 @@ namespace GameServer
 
 		static X509Certificate2 MakeCertificate()
 		{
-			using (RSA key = RSA.Create(2048))
+			using (ECDsa key = ECDsa.Create(ECCurve.NamedCurves.nistP256))
 			{
-				CertificateRequest req = new CertificateRequest("CN=127.0.0.1", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+				CertificateRequest req = new CertificateRequest("CN=127.0.0.1", key, HashAlgorithmName.SHA256);
 				SubjectAlternativeNameBuilder san = new SubjectAlternativeNameBuilder();
 				san.AddIpAddress(IPAddress.Loopback);
 				san.AddDnsName("localhost");
@@ -83,10 +87,44 @@ namespace GameServer
 				body = "VersionCode=" + VersionCode + "\nVersionDisplayCode=" + VersionDisplay + "\n";
 			else if (ctx.Request.IsHttps && ctx.Request.Path == "/")
 				body = Service(ctx.Request.Query, ref status);
+			else if (Regex.IsMatch(ctx.Request.Path.Value, "^/picture/[0-9a-fA-F]{6}\\.png$")) {
+				ctx.Response.ContentType = "image/png";
+				return ctx.Response.Body.WriteAsync(Png(uint.Parse(ctx.Request.Path.Value.Substring(9, 6), NumberStyles.HexNumber))).AsTask();
+			}
 			else { status = 404; body = "ERROR not found"; }
 			ctx.Response.StatusCode = status;
 			ctx.Response.ContentType = "text/plain; charset=utf-8";
 			return ctx.Response.WriteAsync(body);
+		}
+
+		static byte[] Png(uint rgb)
+		{
+			MemoryStream pixels = new MemoryStream(), png = new MemoryStream();
+			using (ZLibStream z = new ZLibStream(pixels, CompressionLevel.Fastest))
+				for (int y = 0; y < 4; ++y) {
+					z.WriteByte(0);
+					for (int x = 0; x < 4; ++x) z.Write(new[] { (byte)(rgb >> 16), (byte)(rgb >> 8), (byte)rgb });
+				}
+			png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 });
+			Chunk(png, "IHDR", new byte[] { 0, 0, 0, 4, 0, 0, 0, 4, 8, 2, 0, 0, 0 });
+			Chunk(png, "IDAT", pixels.ToArray());
+			Chunk(png, "IEND", new byte[0]);
+			return png.ToArray();
+		}
+
+		static void Chunk(Stream s, string type, byte[] data)
+		{
+			byte[] td = new byte[4 + data.Length];
+			System.Text.Encoding.ASCII.GetBytes(type, 0, 4, td, 0);
+			data.CopyTo(td, 4);
+			uint crc = 0xFFFFFFFF;
+			foreach (byte b in td) {
+				crc ^= b;
+				for (int k = 0; k < 8; ++k) crc = (crc & 1) != 0 ? 0xEDB88320 ^ (crc >> 1) : crc >> 1;
+			}
+			s.Write(BitConverter.GetBytes(IPAddress.HostToNetworkOrder(data.Length)));
+			s.Write(td);
+			s.Write(BitConverter.GetBytes(IPAddress.HostToNetworkOrder((int)~crc)));
 		}
 
 		string Service(IQueryCollection q, ref int status)

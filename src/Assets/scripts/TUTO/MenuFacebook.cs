@@ -42,6 +42,7 @@ public class MenuFacebook : MonoBehaviour {
 		gui_actif.enabled = false;
 		gui_inactif.enabled = true;
 		while (!NetworkInterface.IsRegistered || !Game.Instance.fb_connected()) yield return null;
+		gui_header_time.enabled = true; gui_header_empty.enabled = false; UpdateTime();
 		NetworkInterface.Facebook.GetHighScores(GetScoreCompletionHandler);
 	}
 	
