@@ -839,7 +839,7 @@ public class UIRootItem : UIImage, IComparer<UIRootItem>
 	    {
 	        m_pressed.Clear();
 	        m_just_pressed.Clear();
-	        m_released.Clear();
+	        m_released = new List<UIBaseItem>();	// a menu may be going through the old list (its button left this page)
 	        enabled = false;
 	    }
     }

@@ -261,6 +261,7 @@ public class GameplayPatterns : MonoBehaviour
 		    m_bike = m_bikeTransform.GetComponent<BikeMove>();
 		    m_bikeTrigger = m_bikeTransform.GetComponent<PlaneTrigger>();
 		    reset_all();
+		    foreach(var b in m_todisplay) if(b != null) m_bikeTrigger.remove(b.GetComponent<GameplayBlock>().m_coin_objects);
 		    hide_all_blocks();
 		    first_fill_blocks();
         }

@@ -116,7 +116,11 @@ namespace UnityEngine
 			if (m_destroyed) return;
 			foreach (var child in transform.m_children.ToArray()) child.gameObject.destroy_now();
 			bool active = activeInHierarchy;
-			foreach (var c in m_components.ToArray()) c.destroy_component(active);
+			// as Unity: every script gets OnDisable, then OnDestroy, while all the components are still there
+			var mbs = m_components.OfType<MonoBehaviour>().ToArray();
+			foreach (var mb in mbs) if (active && mb.m_enabled) MonoBehaviour.call(mb, "OnDisable");
+			foreach (var mb in mbs) { if (mb.m_awoken) MonoBehaviour.call(mb, "OnDestroy"); mb.m_awoken = false; }
+			foreach (var c in m_components.ToArray()) c.destroy_component(false);
 			if (transform.m_parent != null) transform.m_parent.m_children.Remove(transform);
 			s_dontDestroy.Remove(this);
 			base.destroy_now();

@@ -20,13 +20,13 @@ namespace UnityEngine
 	{
 		internal static readonly List<MonoBehaviour> s_all = new List<MonoBehaviour>();
 		internal static readonly List<Coroutine> s_coroutines = new List<Coroutine>();
-		static readonly Dictionary<KeyValuePair<Type, string>, MethodInfo> s_methods = new Dictionary<KeyValuePair<Type, string>, MethodInfo>();
+		static readonly Dictionary<(Type, string), MethodInfo> s_methods = new Dictionary<(Type, string), MethodInfo>();
 		internal bool m_awoken, m_started;
 		readonly List<KeyValuePair<string, float>> m_invokes = new List<KeyValuePair<string, float>>();
 
 		internal static MethodInfo method(Type type, string name)
 		{
-			var key = new KeyValuePair<Type, string>(type, name);
+			var key = (type, name);
 			MethodInfo m;
 			if (s_methods.TryGetValue(key, out m)) return m;
 			for (var t = type; t != null && m == null; t = t.BaseType)

@@ -117,7 +117,7 @@ public class
 {
   public override void start_game()  
   { 
-  	currentvalue = 0; 
+  	if (!Finished)  currentvalue = 0; 
   	if (Game.Instance.BikeEquipment == NameOfItemToCount)  add(1);
   }
 }
@@ -128,13 +128,13 @@ public class
 {
   public override float  Ratio {
 	get {
-	  return (float)m_bits / (float)Threshold;
+	  return (float)bits() / (float)Threshold;
 	}
   }
 
   public override bool Finished {
 	get {
-	  return m_bits == Threshold;
+	  return bits() >= Threshold;
 	}
   }
   
@@ -142,7 +142,6 @@ public class
   
   public override void  start_game()
   { 
-  	Threshold = 7;
   	int bit = 1 << (int)Game.Instance.BikeVisual;
   	if ((currentvalue & bit) == 0) {
   	  currentvalue |= bit;

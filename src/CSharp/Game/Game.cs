@@ -48,7 +48,7 @@ public class Game : MonoBehaviour
 
 	EGameMode m_mode = EGameMode.splash;
 	bool m_pause, m_slow;
-	EBikeAppearance m_bike_wanted, m_bike_visual;
+	EBikeAppearance m_bike_visual;
 	MissionTrigger[] m_triggers = new MissionTrigger[3];
 	bool m_registering, m_score_sending;
 
@@ -79,7 +79,7 @@ public class Game : MonoBehaviour
 			for (int i = n; i < m_achievements.Length; ++i)
 				m_account.m_achievements[i] = new AchievementState();
 		}
-		m_bike_wanted = m_bike_visual = BikeAppearance.FromCode(BikeEquipment);
+		m_bike_visual = BikeWanted;
 		mission_load();
 
 		GPGManager.authenticationSucceededEvent += cb_gpg_authenticated;
@@ -147,7 +147,7 @@ public class Game : MonoBehaviour
 			if (patterns != null) patterns.gameObject.SetActive(!tuto);
 			if (tutorial != null) tutorial.gameObject.SetActive(tuto);
 
-			apply_visual(tuto ? EBikeAppearance.wipe3 : m_bike_wanted);
+			apply_visual(tuto ? EBikeAppearance.wipe3 : BikeWanted);
 			if (!tuto) {
 				mission_load();
 				foreach (MissionTrigger t in m_triggers) t.start_game();
@@ -158,8 +158,10 @@ public class Game : MonoBehaviour
 			if (bike != null) {
 				bike.reset_stm();
 				bike.hud.reset_tuto_buttons();
-				// a ride waits on the start panel (missions), the tutorial starts at once
-				UI.SubItem<UIBaseItem>(bike.hud, "CadrePause").enabled = !tuto;
+				// a ride waits on the start panel (missions, read afresh as it shows), the tutorial starts at once
+				UIBaseItem start_panel = UI.SubItem<UIBaseItem>(bike.hud, "CadrePause");
+				start_panel.enabled = false;
+				start_panel.enabled = !tuto;
 			}
 			if (tuto && tutorial != null) tutorial.reset();
 			if (!tuto && patterns != null) patterns.reset();
@@ -175,10 +177,10 @@ public class Game : MonoBehaviour
 		set { m_account.set_key("bike", value); }
 	}
 
-	// the appearance asked for (shop): shown at once, ridden from the next ride
+	// the appearance of the bike equipped or bought (shop): shown at once when set, ridden from the next ride
 	public EBikeAppearance BikeWanted {
-		get { return m_bike_wanted; }
-		set { m_bike_wanted = value; apply_visual(value); }
+		get { return BikeAppearance.FromCode(BikeEquipment); }
+		set { apply_visual(value); }
 	}
 
 	// the appearance shown

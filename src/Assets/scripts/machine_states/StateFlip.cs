@@ -50,7 +50,7 @@ public class StateFlip : State<BikeMove>
 
     public override void exit()
     {
-        string idAnimation = angle>0.0f?"BackFlip":"FrontFlip";
+        string idAnimation = initial_torque<0.0f?"BackFlip":"FrontFlip";
         tours = Mathf.FloorToInt( ( Mathf.Abs(angle) + 45 ) / 360.0f );
         
         bike.stunt_coins += (uint)tours*Game.Instance.CoinsForFigure("FrontFlip");

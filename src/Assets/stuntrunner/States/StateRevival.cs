@@ -25,7 +25,7 @@ public class StateRevival : State<BikeMove>
 		        Game.Instance.Pause = false;
 				if(ret==UIDialog.RetButton.Left)
 				{
-					allowed_revivals -= 1;
+					allowed_revivals -= 1; Game.Instance.m_account.dec_counter("revival");
 					revival_bike();
                     set_revival_pos();
                     Game.Instance.cb_achievement_on_use_power();
