@@ -80,6 +80,17 @@ static class Scene
 
 	public static void Frames(int count) { Engine.RunFrames(count); }
 
+	// UI estimates the frame time from the real time of the frames it sees; many frames run without any UI
+	// (an earlier test) throw the estimate off. Runs frames until it is the device's frame time again.
+	public static void SettleUI() { Until(() => Math.Abs(UI.DeltaTime / Engine.FrameTime - 1) < 0.01f); }
+
+	// Runs frames until the condition holds, at most max.
+	public static void Until(Func<bool> done, int max = 1000)
+	{
+		for (int n = 0; !done() && n < max; ++n) Engine.RunFrame();
+		Assert.True(done(), "condition not reached in " + max + " frames");
+	}
+
 	// A press then a release at a point of the screen, in pixels from its top-left corner.
 	public static void Click(Vector2 pos)
 	{
