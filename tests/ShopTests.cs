@@ -7,41 +7,21 @@ public class ShopTests
 	Stockage.Account account;
 	UIText coins, name, price, desc1;
 
-	// the items MenuShop looks up, the shop camera, the shop objects and the bike appearance; the page in focus
+	// the shop page of the menu tests, the shipped data, the page in focus
 	void Open(uint money)
 	{
 		Scene.New();
-		var game = Scene.Game();
-		var page = Scene.Page("shop page");
-		page.gameObject.AddComponent<MenuShop>();
-		coins = Scene.Item<UIText>("account", page, 10, 10, clickable: false);
-		name = Scene.Item<UIText>("nom", page, 10, 60, clickable: false);
-		price = Scene.Item<UIText>("price", page, 10, 110, clickable: false);
-		desc1 = Scene.Item<UIText>("description 1", page, 10, 160, clickable: false);
-		Scene.Item<UIText>("description 2", page, 10, 210, clickable: false);
-		Scene.Item<UIImage>("product icon", page, 500, 10, clickable: false);
-		Scene.Item<UIImage>("price coin icon", page, 500, 60, clickable: false);
-		Scene.Item<UIArea>("product renderer", page, 500, 110, clickable: false);
-		string[] buttons = { "BoutonBMX", "BoutonTricks", "BoutonPowers", "BoutonCoins", "FlecheGaucheShop", "FlecheDroiteShop",
-			"BoutonUnlockShop", "BoutonUnlockShopGris", "BoutonGetShop", "BoutonEquipShop" };
-		for (int i = 0; i < buttons.Length; ++i) Scene.Item<UIArea>(buttons[i], page, 10 + 150 * (i % 6), 400 + 100 * (i / 6));
-		new GameObject("ShopCamera", typeof(Camera));
-		var objects = new GameObject("ShopObjects");
-		foreach (string model in new[] { "wipe", "subsin", "rider" }) new GameObject(model).transform.parent = objects.transform;
-		var looks = Scene.Add<BikeAppearance>("Bike Appearance", null, b => {
-			b.m_Opaque1 = new Material(Shader.Find("Diffuse")); b.m_Transparent1 = new Material(b.m_Opaque1); b.m_Wheel1 = new Material(b.m_Opaque1);
-			b.m_Opaque2 = new Material(b.m_Opaque1); b.m_Transparent2 = new Material(b.m_Opaque1); b.m_Wheel2 = new Material(b.m_Opaque1);
-			var textures = new System.Collections.Generic.List<Texture2D>();
-			foreach (string bike in new[] { "BikeWipe3", "BikeWipe5", "BikeWipe7", "Subsin_Tasty", "Subsin_Nuggets", "Subsin_Klassik" })
-				foreach (string part in new[] { "_Cadre", "_Wheel" }) textures.Add(new Texture2D(1, 1) { name = bike + part });
-			b.m_Textures = textures.ToArray();
-		});
-		Scene.Activate(game, page, looks);
+		var game = Menus.Game();
+		Scene.Activate(Menus.Shop(game));
 		Scene.Frames(1);
 		account = game.m_account;
 		account.Coins = money;
 		UI.GoPage("shop page");
 		Scene.Frames(1);
+		coins = Menus.Get<UIText>("account");
+		name = Menus.Get<UIText>("nom");
+		price = Menus.Get<UIText>("price");
+		desc1 = Menus.Get<UIText>("description 1");
 	}
 
 	static void Click(string item) { Scene.Click(UI.Item(item)); Scene.Frames(1); }
@@ -82,6 +62,12 @@ public class ShopTests
 		Assert.Equal(0u, account.Coins);
 		Assert.Empty(GoogleIAB.purchases);
 		Assert.Equal("0", coins.m_text);
+
+		GoogleIAB.payNextPurchase();	// a test's own call: this one is paid
+		Click("BoutonGetShop");
+		Assert.Equal(20000u, account.Coins);
+		Assert.Equal(N(20000), coins.m_text);
+		GoogleIAB.purchases.Clear();
 	}
 
 	// coins magnet is a power kept for good: bought, it must leave the rider as it is
