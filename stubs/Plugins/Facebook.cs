@@ -12,13 +12,12 @@ namespace Prime31
 	{
 		public string message;
 		public P31Error(string message) { this.message = message; }
-		public override string ToString() { return message; }
 	}
 
-	public enum HTTPVerb { GET, POST }
+	public enum HTTPVerb { GET }
 }
 
-public enum FacebookSessionDefaultAudience { None, OnlyMe, Friends, Everyone }
+public enum FacebookSessionDefaultAudience { Friends }
 
 public static class FacebookManager
 {

@@ -5,8 +5,8 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, ClampForever = 8 }
-	public enum AnimationBlendMode { Blend = 0, Additive = 1 }
+	public enum WrapMode { Default = 0, Once = 1, Loop = 2, ClampForever = 8 }
+	public enum AnimationBlendMode { Blend = 0 }
 
 	public class AnimationCurve { }
 
@@ -76,8 +76,6 @@ namespace UnityEngine
 			state.weight = 1f;
 			return true;
 		}
-		public void Stop() { foreach (var s in m_states) { s.enabled = false; s.time = 0f; } }
-		public bool IsPlaying(string name) { var s = this[name]; return s != null && s.enabled; }
 		// States pose nothing here (clips hold no curves), so sampling has nothing to apply.
 		public void Sample() { }
 

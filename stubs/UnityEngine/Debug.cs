@@ -18,17 +18,13 @@ namespace UnityEngine
 
 	public static class SystemInfo
 	{
-		public static bool supportsAccelerometer { get; private set; } = true;
-		public static bool supportsGyroscope { get; private set; } = true;
-
-		// Stand-in only: the device's sensors, set by the host or a test.
-		public static void SetSensors(bool accelerometer, bool gyroscope) { supportsAccelerometer = accelerometer; supportsGyroscope = gyroscope; }
+		public static bool supportsAccelerometer { get; } = true;
+		public static bool supportsGyroscope { get; } = true;
 	}
 
 	public static class QualitySettings
 	{
 		static int s_level = 3; // "Good" of Unity 4's six default levels
-		public static int GetQualityLevel() { return s_level; }
 		public static void DecreaseLevel(bool applyExpensiveChanges = false) { if (s_level > 0) s_level--; }
 	}
 }

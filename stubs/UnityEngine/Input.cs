@@ -1,10 +1,10 @@
-// Stand-in for the Unity engine: Input (mouse, keys, touches, accelerometer, gyro) and Screen, fed by the host or a test.
+// Stand-in for the Unity engine: Input (mouse, keys, accelerometer, gyro; the device has no touches) and Screen, fed by the host or a test.
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum KeyCode { None = 0, Space = 32 }
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public enum KeyCode { Space = 32 }
+	public enum TouchPhase { Began, Moved, Ended }
 
 	public struct Touch
 	{
@@ -61,27 +61,21 @@ namespace UnityEngine
 		public static bool GetMouseButtonDown(int button) { return s_mouse.down(button); }
 		public static bool GetMouseButtonUp(int button) { return s_mouse.up(button); }
 		public static bool GetKey(KeyCode key) { return s_keys.held(key); }
-		public static bool GetKeyDown(KeyCode key) { return s_keys.down(key); }
-		public static bool GetKeyUp(KeyCode key) { return s_keys.up(key); }
 
 		public static Touch[] touches { get { return (Touch[])s_touches.Clone(); } }
-		public static int touchCount { get { return s_touches.Length; } }
-		public static Touch GetTouch(int index) { return s_touches[index]; }
 		public static bool multiTouchEnabled { get; set; } = true;
 
 		public static Vector3 acceleration { get; private set; } = new Vector3(0f, 0f, -1f);
 		public static int accelerationEventCount { get { return s_events.Count; } }
-		public static AccelerationEvent[] accelerationEvents { get { return s_events.ToArray(); } }
 		public static AccelerationEvent GetAccelerationEvent(int index) { return s_events[index]; }
 		public static bool compensateSensors { get; set; } = true;
 		public static Gyroscope gyro { get { return s_gyro; } }
 
-		// Stand-in only: the device's part, set by the host or a test. Position, acceleration and touches are seen at once;
+		// Stand-in only: the device's part, set by the host or a test. Position and acceleration are seen at once;
 		// buttons, keys and acceleration events from the next frame on (Engine.RunFrame calls NewFrame first).
 		public static void SetMousePosition(Vector3 position) { mousePosition = position; }
 		public static void SetMouseButton(int button, bool pressed) { s_mouse.set(button, pressed); }
 		public static void SetKey(KeyCode key, bool pressed) { s_keys.set(key, pressed); }
-		public static void SetTouches(params Touch[] touches) { s_touches = (Touch[])touches.Clone(); }
 		public static void SetAcceleration(Vector3 value) { acceleration = value; }
 		public static void AddAccelerationEvent(Vector3 value, float deltaTime)
 		{

@@ -73,13 +73,6 @@ namespace UnityEngine
 			if (clone.activeSelf) clone.activation_changed(true);
 			return c != null ? map[c] : clone;
 		}
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-		{
-			var o = Instantiate(original);
-			var t = o is GameObject ? ((GameObject)o).transform : ((Component)o).transform;
-			t.position = position; t.rotation = rotation;
-			return o;
-		}
 
 		static GameObject clone_tree(GameObject src, Transform parent, Dictionary<Object, Object> map)
 		{

@@ -11,8 +11,7 @@ namespace UnityEngine
 	public enum RigidbodyConstraints
 	{
 		None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8,
-		FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64,
-		FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126
+		FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64
 	}
 
 	public class Rigidbody : Component
@@ -29,7 +28,6 @@ namespace UnityEngine
 		public float drag;
 		public float angularDrag = 0.05f;
 		public bool useGravity = true;
-		public bool isKinematic;
 		public RigidbodyConstraints constraints;
 		public float sleepVelocity = 0.15f;
 		public float sleepAngularVelocity = 0.14f;
@@ -43,7 +41,6 @@ namespace UnityEngine
 
 		public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
 		{
-			if (isKinematic) return;
 			m_velocity += change(force, mode);
 			WakeUp();
 		}
@@ -51,7 +48,6 @@ namespace UnityEngine
 		public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force) { AddForce(rotation * force, mode); }
 		public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
 		{
-			if (isKinematic) return;
 			m_angularVelocity += change(torque, mode);
 			WakeUp();
 		}
@@ -77,7 +73,7 @@ namespace UnityEngine
 
 		internal void step(float dt)
 		{
-			if (isKinematic || m_sleeping) return;
+			if (m_sleeping) return;
 			if (useGravity) m_velocity += Physics.gravity * dt;
 			m_velocity *= Mathf.Clamp01(1f - drag * dt);
 			m_angularVelocity *= Mathf.Clamp01(1f - angularDrag * dt);

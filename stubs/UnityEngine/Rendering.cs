@@ -4,8 +4,8 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, DXT1 = 10, DXT5 = 12, PVRTC_RGB2 = 30, PVRTC_RGBA2 = 31, PVRTC_RGB4 = 32, PVRTC_RGBA4 = 33, ETC_RGB4 = 34 }
-	public enum FilterMode { Point, Bilinear, Trilinear }
+	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, ARGB32 = 5, PVRTC_RGB2 = 30, PVRTC_RGBA2 = 31, PVRTC_RGB4 = 32, PVRTC_RGBA4 = 33 }
+	public enum FilterMode { Bilinear }
 	public enum TextureWrapMode { Repeat, Clamp }
 
 	public class Texture : Object
@@ -34,11 +34,6 @@ namespace UnityEngine
 		{
 			return m_pixels[wrap(y, m_height) * m_width + wrap(x, m_width)];
 		}
-		public void SetPixel(int x, int y, Color color)
-		{
-			if (x >= 0 && y >= 0 && x < m_width && y < m_height) m_pixels[y * m_width + x] = color;
-		}
-		public Color[] GetPixels() { return (Color[])m_pixels.Clone(); }
 		public void SetPixels(Color[] colors)
 		{
 			if (colors == null || colors.Length < m_pixels.Length) throw new ArgumentException("Array size must be at least width*height");
@@ -61,7 +56,6 @@ namespace UnityEngine
 			return Color.Lerp(a, b, ty);
 		}
 		public void Apply() { Apply(true, false); }
-		public void Apply(bool updateMipmaps) { Apply(updateMipmaps, false); }
 		public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
 		int wrap(int i, int n)
 		{
@@ -206,7 +200,7 @@ namespace UnityEngine
 
 	public class Projector : Behaviour { }
 
-	public enum EventType { MouseDown = 0, MouseUp = 1, Repaint = 7, Layout = 8 }
+	public enum EventType { Repaint = 7 }
 
 	public class Event
 	{

@@ -35,7 +35,6 @@ namespace UnityEngine
 		public string url { get; private set; }
 		public bool isDone { get { return m_done; } }
 		public string error { get { return m_done ? m_error : null; } }
-		public byte[] bytes { get { return m_done ? m_bytes : new byte[0]; } }
 		public string text { get { return m_done ? Encoding.UTF8.GetString(m_bytes) : ""; } }
 		public Texture2D texture
 		{
