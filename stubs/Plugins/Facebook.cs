@@ -1,5 +1,5 @@
 // Stand-in for the prime31 Facebook plugin (FacebookCombo, FacebookManager, Facebook.instance, Prime31.P31Error/HTTPVerb):
-// no network; login opens a local session with a made-up token and expiry, the graph answers "me" and the friends'
+// no network; login opens a local session with a made-up token, the graph answers "me" and the friends'
 // scores given to it (stand-in only), posts are kept for the tests to read.
 using System;
 using System.Collections.Generic;
@@ -36,10 +36,6 @@ public static class FacebookCombo
 {
 	static bool s_initialized;
 	static string s_token;
-	static DateTime s_expiry;
-
-	// stand-in only: the permissions of the open session
-	public static string[] permissions = new string[0];
 
 	public static void init() { s_initialized = true; }
 
@@ -50,11 +46,10 @@ public static class FacebookCombo
 			return;
 		}
 		s_token = "local-" + Guid.NewGuid().ToString("N");
-		s_expiry = DateTime.UtcNow.AddDays(60);
 		FacebookManager.raise_session_opened();
 	}
 
-	public static bool isSessionValid() { return s_token != null && DateTime.UtcNow < s_expiry; }
+	public static bool isSessionValid() { return s_token != null; }
 
 	public static string getAccessToken() { return isSessionValid() ? s_token : string.Empty; }
 
@@ -64,7 +59,6 @@ public static class FacebookCombo
 			FacebookManager.raise_reauthorization_failed(new P31Error("no open session"));
 			return;
 		}
-		if (perms != null) permissions = perms;
 		FacebookManager.raise_reauthorization_succeeded();
 	}
 }

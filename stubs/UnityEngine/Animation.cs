@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -44,11 +45,8 @@ namespace UnityEngine
 
 	public sealed class Animation : Behaviour, IEnumerable
 	{
-		internal static readonly List<Animation> s_all = new List<Animation>();
 		readonly List<AnimationState> m_states = new List<AnimationState>();
 		WrapMode m_wrapMode;
-
-		Animation() { s_all.Add(this); }
 
 		public WrapMode wrapMode
 		{
@@ -81,8 +79,7 @@ namespace UnityEngine
 
 		internal static void Step(float dt)
 		{
-			s_all.RemoveAll(a => a.m_destroyed);
-			foreach (var a in s_all)
+			foreach (var a in s_live.OfType<Animation>())
 				if (a.enabled && a.gameObject.activeInHierarchy)
 					foreach (var s in a.m_states) if (s.enabled) s.step(dt);
 		}

@@ -42,8 +42,7 @@ namespace UnityEngine
 				var mb = c as MonoBehaviour;
 				if (mb == null || mb.m_destroyed) continue;
 				if (active) mb.activate();
-				else if (mb.m_enabled) MonoBehaviour.call(mb, "OnDisable");
-				if (!active) mb.stop_all();
+				else { if (mb.m_enabled) MonoBehaviour.call(mb, "OnDisable"); mb.stop_all(); }
 			}
 			foreach (Transform child in transform.m_children.ToArray())
 				if (child.gameObject.m_activeSelf) child.gameObject.activation_changed(active);
@@ -80,24 +79,27 @@ namespace UnityEngine
 		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options = SendMessageOptions.RequireReceiver)
 		{
-			bool received = false;
-			foreach (var mb in m_components.OfType<MonoBehaviour>().ToArray())
-				received |= MonoBehaviour.call(mb, methodName, value);
-			if (!received && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("SendMessage " + methodName + " has no receiver!");
+			send(m_components.OfType<MonoBehaviour>().ToArray(), methodName, value, options);
 		}
 		public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
 		{
-			foreach (var mb in GetComponentsInChildren<MonoBehaviour>()) MonoBehaviour.call(mb, methodName, parameter);
+			send(GetComponentsInChildren<MonoBehaviour>(), methodName, parameter, options);
+		}
+		static void send(MonoBehaviour[] receivers, string methodName, object value, SendMessageOptions options)
+		{
+			bool received = false;
+			foreach (var mb in receivers) received |= MonoBehaviour.call(mb, methodName, value);
+			if (!received && options == SendMessageOptions.RequireReceiver)
+				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
 		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
 
 		public static GameObject Find(string name)
 		{
 			var parts = name.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
-			foreach (var o in s_live.OfType<GameObject>().ToArray())
+			foreach (var o in s_live.OfType<GameObject>())
 			{
-				if (o.m_destroyed || !o.activeInHierarchy || o.name != parts[0]) continue;
+				if (!o.activeInHierarchy || o.name != parts[0]) continue;
 				if (name.StartsWith("/") && o.transform.m_parent != null) continue;
 				var t = o.transform;
 				for (int i = 1; i < parts.Length && t != null; ++i) t = t.Find(parts[i]);
@@ -113,8 +115,8 @@ namespace UnityEngine
 			// as Unity: every script gets OnDisable, then OnDestroy, while all the components are still there
 			var mbs = m_components.OfType<MonoBehaviour>().ToArray();
 			foreach (var mb in mbs) if (active && mb.m_enabled) MonoBehaviour.call(mb, "OnDisable");
-			foreach (var mb in mbs) { if (mb.m_awoken) MonoBehaviour.call(mb, "OnDestroy"); mb.m_awoken = false; }
-			foreach (var c in m_components.ToArray()) c.destroy_component(false);
+			foreach (var mb in mbs) if (mb.m_awoken) MonoBehaviour.call(mb, "OnDestroy");
+			foreach (var c in m_components.ToArray()) c.destroy_component();
 			if (transform.m_parent != null) transform.m_parent.m_children.Remove(transform);
 			s_dontDestroy.Remove(this);
 			base.destroy_now();
@@ -148,18 +150,16 @@ namespace UnityEngine
 		{
 			if (m_destroyed) return;
 			if (this is Transform) { m_gameObject.destroy_now(); return; }
-			destroy_component(m_gameObject.activeInHierarchy);
+			var mb = this as MonoBehaviour;
+			if (mb != null && mb.m_enabled && m_gameObject.activeInHierarchy) MonoBehaviour.call(mb, "OnDisable");
+			if (mb != null && mb.m_awoken) MonoBehaviour.call(mb, "OnDestroy");
+			destroy_component();
 		}
-		internal void destroy_component(bool active)
+		// Removes the component once its messages are sent.
+		internal void destroy_component()
 		{
 			var mb = this as MonoBehaviour;
-			if (mb != null)
-			{
-				if (active && mb.m_enabled) MonoBehaviour.call(mb, "OnDisable");
-				if (mb.m_awoken) MonoBehaviour.call(mb, "OnDestroy");
-				mb.stop_all();
-				MonoBehaviour.s_all.Remove(mb);
-			}
+			if (mb != null) { mb.stop_all(); MonoBehaviour.s_all.Remove(mb); }
 			m_gameObject.m_components.Remove(this);
 			base.destroy_now();
 		}

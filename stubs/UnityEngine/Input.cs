@@ -52,7 +52,6 @@ namespace UnityEngine
 
 		static readonly Buttons<int> s_mouse = new Buttons<int>();
 		static readonly Buttons<KeyCode> s_keys = new Buttons<KeyCode>();
-		static Touch[] s_touches = new Touch[0];
 		static List<AccelerationEvent> s_pendingEvents = new List<AccelerationEvent>(), s_events = new List<AccelerationEvent>();
 		static readonly Gyroscope s_gyro = new Gyroscope();
 
@@ -62,7 +61,7 @@ namespace UnityEngine
 		public static bool GetMouseButtonUp(int button) { return s_mouse.up(button); }
 		public static bool GetKey(KeyCode key) { return s_keys.held(key); }
 
-		public static Touch[] touches { get { return (Touch[])s_touches.Clone(); } }
+		public static Touch[] touches { get { return new Touch[0]; } }
 		public static bool multiTouchEnabled { get; set; } = true;
 
 		public static Vector3 acceleration { get; private set; } = new Vector3(0f, 0f, -1f);

@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine: JsonUtility.FromJsonOverwrite, filling serialized fields from JSON by reflection.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Text.Json;
@@ -21,41 +20,23 @@ namespace UnityEngine
 		static object fill(JsonElement e, object target)
 		{
 			if (e.ValueKind != JsonValueKind.Object) return target;
-			Type type = target.GetType();
-			bool engine_struct = type.IsValueType && is_engine(type);
 			var fields = new Dictionary<string, FieldInfo>();
-			for (Type t = type; t != null && t != typeof(object) && (engine_struct || !is_engine(t)); t = t.BaseType)
+			for (Type t = target.GetType(); t != null && t != typeof(object) && !is_engine(t); t = t.BaseType)
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-					if (!fields.ContainsKey(f.Name) && !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false) && (f.IsPublic || has_serialize_field(f)))
+					if (!fields.ContainsKey(f.Name) && !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false) && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)))
 						fields[f.Name] = f;
 			foreach (JsonProperty p in e.EnumerateObject())
 			{
 				FieldInfo f;
-				if (fields.TryGetValue(p.Name, out f))
-				{
-					object v;
-					if (convert(p.Value, f.FieldType, f.GetValue(target), out v)) f.SetValue(target, v);
-				}
-				else if (engine_struct)
-				{
-					PropertyInfo pi = type.GetProperty(p.Name, BindingFlags.Instance | BindingFlags.Public);
-					object v;
-					if (pi != null && pi.CanWrite && pi.GetIndexParameters().Length == 0 && convert(p.Value, pi.PropertyType, pi.GetValue(target), out v)) pi.SetValue(target, v);
-				}
+				object v;
+				if (fields.TryGetValue(p.Name, out f) && convert(p.Value, f.FieldType, f.GetValue(target), out v)) f.SetValue(target, v);
 			}
 			return target;
 		}
 
-		static bool has_serialize_field(FieldInfo f)
-		{
-			foreach (Attribute a in f.GetCustomAttributes(true))
-				if (a.GetType().Name == "SerializeField" || a.GetType().Name == "SerializeFieldAttribute") return true;
-			return false;
-		}
-
 		static bool serializable(Type t)
 		{
-			return (t.IsValueType && is_engine(t)) || (t.IsDefined(typeof(SerializableAttribute), false) && !t.IsAbstract && !t.IsInterface && !typeof(Object).IsAssignableFrom(t));
+			return t.IsDefined(typeof(SerializableAttribute), false) && !t.IsAbstract && !t.IsInterface && !typeof(Object).IsAssignableFrom(t);
 		}
 
 		static bool convert(JsonElement e, Type t, object current, out object v)
@@ -82,13 +63,6 @@ namespace UnityEngine
 					if (e.ValueKind == JsonValueKind.Number) { v = e.GetDouble() != 0; return true; }
 					return false;
 				}
-				if (t == typeof(char))
-				{
-					string s = e.ValueKind == JsonValueKind.String ? e.GetString() : null;
-					if (!string.IsNullOrEmpty(s)) { v = s[0]; return true; }
-					if (e.ValueKind == JsonValueKind.Number) { v = (char)e.GetInt32(); return true; }
-					return false;
-				}
 				if (t.IsPrimitive || t == typeof(decimal))
 				{
 					if (e.ValueKind != JsonValueKind.Number) return false;
@@ -104,16 +78,6 @@ namespace UnityEngine
 					int i = 0;
 					foreach (JsonElement x in e.EnumerateArray()) { object ev; if (convert(x, et, null, out ev) && ev != null) a.SetValue(ev, i); i++; }
 					v = a;
-					return true;
-				}
-				if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
-				{
-					if (e.ValueKind == JsonValueKind.Null) return true;
-					if (e.ValueKind != JsonValueKind.Array) return false;
-					Type et = t.GetGenericArguments()[0];
-					var l = (IList)Activator.CreateInstance(t);
-					foreach (JsonElement x in e.EnumerateArray()) { object ev; l.Add(convert(x, et, null, out ev) ? ev : (et.IsValueType ? Activator.CreateInstance(et) : null)); }
-					v = l;
 					return true;
 				}
 				if (serializable(t))

@@ -9,10 +9,10 @@ namespace UnityEngine
 {
 	public sealed class Coroutine : YieldInstruction
 	{
-		internal readonly Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
+		internal IEnumerator m_routine;
 		internal MonoBehaviour m_owner;
-		internal string m_name;
 		internal object m_wait;
+		internal int m_frame;	// the frame of its last yield: it resumes in a later one, as Unity's do
 		internal bool m_done;
 	}
 
@@ -56,18 +56,10 @@ namespace UnityEngine
 		}
 		internal bool running { get { return !m_destroyed && m_awoken && m_enabled && gameObject.activeInHierarchy; } }
 
-		public Coroutine StartCoroutine(IEnumerator routine) { return start(routine, null); }
-		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-		public Coroutine StartCoroutine(string methodName, object value)
+		public Coroutine StartCoroutine(string methodName) { return StartCoroutine((IEnumerator)method(GetType(), methodName).Invoke(this, null)); }
+		public Coroutine StartCoroutine(IEnumerator routine)
 		{
-			var m = method(GetType(), methodName);
-			var r = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value });
-			return start(r, methodName);
-		}
-		Coroutine start(IEnumerator routine, string name)
-		{
-			var co = new Coroutine { m_owner = this, m_name = name };
-			co.m_stack.Push(routine);
+			var co = new Coroutine { m_owner = this, m_routine = routine };
 			s_coroutines.Add(co);
 			step(co);
 			return co;
@@ -78,19 +70,15 @@ namespace UnityEngine
 			m_invokes.Clear();
 		}
 
-		// Runs a coroutine until its next yield or its end.
+		// Runs a coroutine until its next yield or its end; at its end, those waiting for it go on at once, as in Unity.
 		internal static void step(Coroutine co)
 		{
-			while (!co.m_done)
-			{
-				var it = co.m_stack.Peek();
-				bool more;
-				try { more = it.MoveNext(); }
-				catch (Exception e) { Debug.LogException(e); co.m_done = true; return; }
-				if (!more) { co.m_stack.Pop(); if (co.m_stack.Count == 0) co.m_done = true; continue; }
-				co.m_wait = it.Current;
-				return;
-			}
+			bool more;
+			try { more = co.m_routine.MoveNext(); }
+			catch (Exception e) { Debug.LogException(e); more = false; }
+			if (more) { co.m_wait = co.m_routine.Current; co.m_frame = Time.frameCount; return; }
+			co.m_done = true;
+			foreach (var w in s_coroutines.ToArray()) if (w.m_wait == co && !w.m_done) step(w);
 		}
 		internal static bool waiting(Coroutine co)
 		{
@@ -105,7 +93,7 @@ namespace UnityEngine
 			foreach (var co in s_coroutines.ToArray())
 			{
 				if (co.m_done || co.m_owner.m_destroyed || !co.m_owner.gameObject.activeInHierarchy) { co.m_done = true; continue; }
-				if (!waiting(co)) step(co);
+				if (co.m_frame < Time.frameCount && !waiting(co)) step(co);
 			}
 			s_coroutines.RemoveAll(c => c.m_done);
 		}

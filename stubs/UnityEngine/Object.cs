@@ -40,9 +40,11 @@ namespace UnityEngine
 		public static void DestroyImmediate(Object obj) { if (!is_null(obj)) obj.destroy_now(); }
 		public static void DontDestroyOnLoad(Object obj)
 		{
-			var c = obj as Component;
-			s_dontDestroy.Add(c != null ? c.transform.root.gameObject : (obj as GameObject != null ? ((GameObject)obj).transform.root.gameObject : obj));
+			var go = game_object(obj);
+			s_dontDestroy.Add(ReferenceEquals(go, null) ? obj : go.transform.root.gameObject);
 		}
+		// The GameObject of a GameObject or a Component, else null.
+		static GameObject game_object(Object o) { var c = o as Component; return c != null ? c.gameObject : o as GameObject; }
 
 		internal virtual void destroy_now() { m_destroyed = true; s_live.Remove(this); }
 
@@ -53,17 +55,12 @@ namespace UnityEngine
 			return s_live.Where(o => type.IsInstanceOfType(o) && is_active(o)).ToArray();
 		}
 		public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
-		static bool is_active(Object o)
-		{
-			var c = o as Component; if (c != null) return c.gameObject.activeInHierarchy;
-			var g = o as GameObject; if (g != null) return g.activeInHierarchy;
-			return true;
-		}
+		static bool is_active(Object o) { var go = game_object(o); return ReferenceEquals(go, null) || go.activeInHierarchy; }
 
 		public static Object Instantiate(Object original)
 		{
 			var c = original as Component;
-			var go = c != null ? c.gameObject : original as GameObject;
+			var go = game_object(original);
 			if (go == null) { var copy = (Object)Activator.CreateInstance(original.GetType(), true); copy_fields(original, copy, null); copy.name = original.name + "(Clone)"; return copy; }
 			var map = new Dictionary<Object, Object>();
 			var clone = clone_tree(go, null, map);

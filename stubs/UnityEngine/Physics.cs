@@ -2,6 +2,7 @@
 // with a Collision or Collider they made), the layer collision matrix and the layer names.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -16,7 +17,6 @@ namespace UnityEngine
 
 	public class Rigidbody : Component
 	{
-		internal static readonly List<Rigidbody> s_all = new List<Rigidbody>();
 		// PhysX's defaults: a body sleeps after 0.4 s under both thresholds; angular speed is capped at 7 rad/s.
 		// Without colliders the inertia is taken as the mass (radius of gyration 1).
 		const float k_wakeTime = 0.4f, k_maxAngularVelocity = 7f;
@@ -31,8 +31,6 @@ namespace UnityEngine
 		public RigidbodyConstraints constraints;
 		public float sleepVelocity = 0.15f;
 		public float sleepAngularVelocity = 0.14f;
-
-		Rigidbody() { s_all.Add(this); }
 
 		public Vector3 velocity { get { return m_velocity; } set { m_velocity = value; WakeUp(); } }
 		public Vector3 angularVelocity { get { return m_angularVelocity; } set { m_angularVelocity = value; WakeUp(); } }
@@ -111,8 +109,7 @@ namespace UnityEngine
 
 		internal static void Simulate(float dt)
 		{
-			Rigidbody.s_all.RemoveAll(b => b.m_destroyed);
-			foreach (var b in Rigidbody.s_all)
+			foreach (var b in Object.s_live.OfType<Rigidbody>())
 				if (b.gameObject.activeInHierarchy) b.step(dt);
 		}
 	}

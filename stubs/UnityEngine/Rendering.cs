@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine: textures with real pixels, materials, shaders, meshes, renderers, cameras; Graphics, GL and GUI draw nothing.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -178,20 +179,14 @@ namespace UnityEngine
 
 	public class Camera : Behaviour
 	{
-		static readonly List<Camera> s_cameras = new List<Camera>();
-		Camera() { s_cameras.Add(this); }
-		static bool live(Camera c) { return c != null && c.enabled && c.gameObject.activeInHierarchy; }
+		static bool live(Camera c) { return c.enabled && c.gameObject.activeInHierarchy; }
 		public static Camera main
 		{
-			get
-			{
-				s_cameras.RemoveAll(c => c == null);
-				return s_cameras.Find(c => live(c) && c.tag == "MainCamera");
-			}
+			get { return s_live.OfType<Camera>().FirstOrDefault(c => live(c) && c.tag == "MainCamera"); }
 		}
 		public static Camera current
 		{
-			get { return main ?? s_cameras.Find(live); }
+			get { return main ?? s_live.OfType<Camera>().FirstOrDefault(live); }
 		}
 		public Rect pixelRect { get { return new Rect(0f, 0f, Screen.width, Screen.height); } }
 		public int pixelWidth { get { return Screen.width; } }

@@ -46,7 +46,7 @@ namespace UnityEngine
 				{
 					var q = new Texture2D(8, 8);
 					var white = new Color[64];
-					for (int i = 0; i < 64; i++) white[i] = Color.white;
+					Array.Fill(white, Color.white);
 					q.SetPixels(white);
 					return q;
 				}
