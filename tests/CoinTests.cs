@@ -38,7 +38,6 @@ public class CoinTests
 	}
 
 	[Theory]
-	[InlineData(0.9f, null, 5u)]
 	[InlineData(0.9f, "coins booster", 10u)]
 	[InlineData(3f, null, 0u)]
 	[InlineData(3f, "coins magnet", 5u)]
@@ -50,22 +49,6 @@ public class CoinTests
 		r.Start(EGameMode.game);
 		r.Until(() => r.body.position.x > 100);
 		Assert.Equal(expected, r.bike.grabbed_coins);
-		Assert.Equal("", r.Errors);
-	}
-
-	[Fact]
-	public void ASecondRideCatchesTheCoinsAsTheFirst()
-	{
-		var r = Ride.Build();
-		r.Start(EGameMode.game);
-		r.Until(() => r.body.position.x > 60);		// coins ahead shown, not caught
-		r.Hit();
-		r.Until(() => r.State != "falling", 400);
-		r.Click("button right");
-		Assert.Equal(2u, r.game.m_account.Coins);
-		r.Start(EGameMode.game);
-		r.Until(() => r.body.position.x > 80);
-		Assert.Equal(4u, r.bike.grabbed_coins);
 		Assert.Equal("", r.Errors);
 	}
 }

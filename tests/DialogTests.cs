@@ -12,18 +12,13 @@ public class DialogTests
 			new TranslationItem { name = "quit?", text = "Leave the ride?%Coins are kept" },
 			new TranslationItem { name = "Yes", text = "YES" }, new TranslationItem { name = "No", text = "NO" } } } });
 		var page = Scene.Page("HOME");
-		var box = Scene.Page<UIDialog>("MessageBox");
-		var area = Scene.Item<UIArea>("message area", box, 100, 100, 700, 300, false);
-		var lines = new UIText[3];
-		for (int i = 0; i < 3; ++i) lines[i] = Scene.Item<UIText>("line " + i, area, 0, 40 * i, clickable: false);
-		var left = Scene.Item<UIImage>("button left", box, 100, 450);
-		var right = Scene.Item<UIImage>("button right", box, 600, 450);
-		var center = Scene.Item<UIImage>("button center", box, 350, 450);
-		var leftText = Scene.Item<UIText>("button text", left, 0, 0, clickable: false);
-		var rightText = Scene.Item<UIText>("button text", right, 0, 0, clickable: false);
+		var box = Scene.MessageBox();
 		Scene.Activate(game, translate, page, box);
 		UI.GoPage("HOME");
 		Scene.Frames(2);
+		var lines = UI.Item("MessageBox/message area").GetComponentsInChildren<UIText>();
+		UIBaseItem left = UI.Item("MessageBox/button left"), right = UI.Item("MessageBox/button right"), center = UI.Item("MessageBox/button center");
+		UIText leftText = UI.SubItem<UIText>(left, "button text"), rightText = UI.SubItem<UIText>(right, "button text");
 
 		UIDialog.RetButton? pressed = null;
 		UIDialog.Instance.ShowMessage("quit?", "Yes", "No", b => pressed = b);

@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -7,7 +6,6 @@ using Xunit;
 static class Menus
 {
 	static int s_slot;
-	public static StringWriter Log;
 
 	public static T At<T>(string name, Component parent, bool clickable = true) where T : UIBaseItem
 	{
@@ -52,11 +50,9 @@ static class Menus
 		return page;
 	}
 
-	// Game and Translate with the shipped data, and the UI sounds; the log is kept to check that nothing threw
+	// Game and Translate with the shipped data, and the UI sounds
 	public static Game Game()
 	{
-		Log = new StringWriter();
-		System.Console.SetOut(Log);
 		var game = Scene.Game();
 		var sounds = Scene.Add<UISounds>("UISounds");
 		sounds.gameObject.AddComponent<AudioSource>();
@@ -64,13 +60,14 @@ static class Menus
 		return game;
 	}
 
+	// nothing threw (logged errors are allowed: a test may load a second Translate)
 	public static void NoErrors()
 	{
-		var errors = System.Array.FindAll(Log.ToString().Split('\n'), l => l.StartsWith("Exception:") || l.StartsWith("   at ") && l.Contains(" in "));
+		var errors = System.Array.FindAll(Scene.Log.ToString().Split('\n'), l => l.StartsWith("Exception:") || l.StartsWith("   at ") && l.Contains(" in "));
 		Assert.True(errors.Length == 0, string.Join("\n", errors));
 	}
 
-	// the shop page, its camera, its models and the bike appearance, all active
+	// the shop page, its camera, its models and the bike appearance (Look), all active
 	public static UIRootItem Shop(Game game)
 	{
 		s_slot = 0;
@@ -86,7 +83,14 @@ static class Menus
 		var models = Scene.Object("ShopObjects");
 		foreach (var m in game.m_shopModels)
 			if (models.transform.Find(m.model) == null) Scene.Object(m.model, models.transform).AddComponent<Animation>();
-		var look = Scene.Add<BikeAppearance>("Bike Appearance", null, ba => {
+		Scene.Activate(camera, models.transform, Look());
+		return page;
+	}
+
+	// the bike appearance: its materials, a frame and a wheel texture per bike, a texture per rider body; inactive
+	public static BikeAppearance Look()
+	{
+		return Scene.Add<BikeAppearance>("Bike Appearance", null, ba => {
 			ba.m_Opaque1 = new Material(Shader.Find("Diffuse")); ba.m_Transparent1 = new Material(ba.m_Opaque1); ba.m_Wheel1 = new Material(ba.m_Opaque1);
 			ba.m_Opaque2 = new Material(ba.m_Opaque1); ba.m_Transparent2 = new Material(ba.m_Opaque1); ba.m_Wheel2 = new Material(ba.m_Opaque1);
 			ba.m_BodyMaterial = new Material(ba.m_Opaque1);
@@ -96,8 +100,6 @@ static class Menus
 			ba.m_BodyTextures = new Texture2D[4];
 			for (int i = 0; i < 4; ++i) ba.m_BodyTextures[i] = new Texture2D(1, 1) { name = ((EBikerBody)i).ToString() };
 		});
-		Scene.Activate(camera, models.transform, look);
-		return page;
 	}
 
 	public static T Get<T>(string name) where T : Component { return UI.Item<T>(name); }
@@ -109,18 +111,16 @@ static class Menus
 
 public class MenuTests : System.IDisposable
 {
-	// HOME goes while Game stands; signed out again for the tests that follow
+	// HOME goes while Game stands
 	public void Dispose()
 	{
 		foreach (var h in Object.FindObjectsOfType<MenuHome>()) Object.DestroyImmediate(h.gameObject);
-		PlayGameServices.reset();
 	}
 
 	[Fact]
 	public void HomeShowsTheAccountAndItsButtonsLeadOn()
 	{
 		Scene.New();
-		PlayGameServices.reset();
 		var home = Menus.Home();
 		var hud = Scene.Page("HudMenu");
 		var game = Menus.Game();
@@ -213,7 +213,6 @@ public class MenuTests : System.IDisposable
 	public void PauseShowsTheMissionsResumesQuitsUnscoredOrRestartsTheTutorial()
 	{
 		var r = Ride.Build();
-		Menus.Log = r.log;
 		var pause = r.Item<UIArea>("CadrePause");
 		Scene.Item<UIArea>("pause bouton gauche", pause, 0, 300);
 		Scene.Item<UIArea>("start bouton tutorial", pause, 300, 300);
@@ -256,7 +255,6 @@ public class MenuTests : System.IDisposable
 	public void EndOfRideKeepsItsCoinsAndScoresAndHomeShowsTheLastRide()
 	{
 		var r = Ride.Build();
-		Menus.Log = r.log;
 		var home = Menus.Home(r.home);
 		var shop = Menus.Shop(r.game);
 		Scene.Activate(shop);

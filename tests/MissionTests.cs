@@ -21,7 +21,7 @@ public class MissionTests
 		});
 		var page = Scene.Page("Info");
 		var panel = Scene.Item<UIArea>("info panel", page, 0, -100, 400, 100, false);
-		panel.gameObject.AddComponent<UIAnimation>().m_Deployed = new Vector2(0, 0);
+		panel.gameObject.AddComponent<UIAnimation>();
 		panel.gameObject.AddComponent<UIinfoPanel>();
 		var line1 = Scene.Item<UIText>("info 1", panel, 10, 10, clickable: false);
 		var line2 = Scene.Item<UIText>("info 2", panel, 10, 50, clickable: false);

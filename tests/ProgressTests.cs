@@ -4,18 +4,13 @@ using UnityEngine;
 using Xunit;
 
 // Missions (beyond MissionTests) and achievements on the shipped data: three mission sets, six achievements.
-public class ProgressTests : IDisposable
+public class ProgressTests
 {
-	public void Dispose() { PlayGameServices.reset(); }
-
 	static Game Start(Action<Game> data = null)
 	{
 		Scene.New();
-		PlayGameServices.reset();
 		var game = Scene.Game();
 		if (data != null) data(game);
-		Menus.Log = new System.IO.StringWriter();
-		Console.SetOut(Menus.Log);
 		game.gameObject.SetActive(true);
 		Scene.Frames(1);
 		return game;

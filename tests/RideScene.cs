@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using UnityEngine;
 
 // The ride part of the one main level, built in code as its scene holds it: the bike and all that its scripts look up.
@@ -13,7 +12,6 @@ class Ride
 	public GameplayPatterns patterns;
 	public TutorialTriggerManager tutorial;
 	public Collider wall, frame;
-	public StringWriter log = new StringWriter();
 
 	static readonly string[] Clips = { "SpeedMin", "SpeedMax", "BunnyUp", "BarSpin", "FrontFlip", "BackFlip", "Manual", "NoseManual",
 		"FallManual", "360", "LookBack", "Superman", "TailWhip", "TurnDown" };
@@ -22,7 +20,6 @@ class Ride
 	public static Ride Build(params string[] markers)
 	{
 		var r = new Ride();
-		Console.SetOut(r.log);
 		Scene.New();
 		Input.SetAcceleration(new Vector3(0, 0, -1));		// the device held level, not shaken
 		Input.SetKey(KeyCode.Space, false);
@@ -108,11 +105,7 @@ class Ride
 			Scene.Item<UIImage>("Checked " + i + " pause", pause, 400, 40 * i, 20, 20, false);
 		}
 		Scene.Item<UIImage>("pause close", pause, 420, 0, 60, 40);
-		var box = Scene.Page<UIDialog>("MessageBox");
-		var area = Scene.Item<UIArea>("message area", box, 100, 100, 700, 300, false);
-		for (int i = 0; i < 3; ++i) Scene.Item<UIText>("line " + i, area, 0, 40 * i, clickable: false);
-		foreach (var b in new[] { "button left", "button center", "button right" })
-			Scene.Item<UIText>("button text", Scene.Item<UIImage>(b, box, b == "button left" ? 100 : b == "button right" ? 600 : 350, 450), 0, 0, clickable: false);
+		var box = Scene.MessageBox();
 		r.home = Scene.Page("HOME");
 
 		// the track's gameplay blocks: difficulty 0 from the start, 1 after 60 m; a coin 6 m into each block
@@ -178,7 +171,7 @@ class Ride
 
 	public T Item<T>(string name) where T : Component { return UI.SubItem<T>(page, name); }
 	// what the scripts logged as errors or threw (the engine stand-in logs the exceptions of message methods)
-	public string Errors { get { return string.Join("\n", Array.FindAll(log.ToString().Split('\n'), l => l.StartsWith("Error") || l.StartsWith("Exception"))); } }
+	public string Errors { get { return string.Join("\n", Array.FindAll(Scene.Log.ToString().Split('\n'), l => l.StartsWith("Error") || l.StartsWith("Exception"))); } }
 	public string State { get { return bike.stm.CurrentStateName; } }
 	public float Speed { get { return body.velocity.x * 3.6f; } }
 

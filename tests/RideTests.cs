@@ -117,12 +117,12 @@ public class RideTests
 	[Theory]
 	[InlineData(3)]
 	[InlineData(0)]
-	public void FallThenNoOrNoRevivalLeftEndsTheRideScored(int revivals)
+	public void FallThenNoOrNoRevivalLeftEndsTheRideScoredAndTheNextRideCatchesTheCoinsAsTheFirst(int revivals)
 	{
 		var r = Ride.Build();
 		r.game.m_account.set_counter("revival", revivals);
 		r.Start(EGameMode.game);
-		r.Until(() => r.body.position.x > 60);
+		r.Until(() => r.body.position.x > 60);		// coins ahead shown, not caught
 		uint coins = r.bike.grabbed_coins;
 		int distance = r.bike.distance_atteinte;
 		r.Hit();
@@ -137,6 +137,9 @@ public class RideTests
 		Assert.Equal(distance, r.game.m_account.m_best_score.distance);
 		Assert.Equal(revivals, r.game.m_account.get_counter("revival"));
 		Assert.Equal(Vector3.zero, r.body.position);
+		r.Start(EGameMode.game);
+		r.Until(() => r.body.position.x > 80);
+		Assert.Equal(4u, r.bike.grabbed_coins);
 		Assert.Equal("", r.Errors);
 	}
 

@@ -8,14 +8,16 @@ using Xunit;
 // Builds, in code, just the objects a job looks up, as a scene would: inactive, fields set, then activated.
 static class Scene
 {
-	static int s_count;
+	public static StringWriter Log;		// what the scripts logged since the scene began
 
 	public static void New()
 	{
+		Console.SetOut(Log = new StringWriter());
 		Engine.Reset();
+		PlayGameServices.reset();
 		Input.SetMouseButton(0, false);
 		Screen.SetResolution(960, 640, true);
-		string dir = Path.Combine(Path.GetTempPath(), "bmx-tests", Environment.ProcessId + "-" + ++s_count);
+		string dir = Path.Combine(Path.GetTempPath(), "bmx-tests", Guid.NewGuid().ToString("N"));	// fresh: process ids come again
 		Directory.CreateDirectory(dir);
 		Application.SetDevice(dir, SystemLanguage.English);
 		new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
@@ -76,6 +78,17 @@ static class Scene
 		return f;
 	}
 
+	// UIDialog's message box: three lines in its message area, three buttons with their texts; inactive
+	public static UIDialog MessageBox()
+	{
+		var box = Page<UIDialog>("MessageBox");
+		var area = Item<UIArea>("message area", box, 100, 100, 700, 300, false);
+		for (int i = 0; i < 3; ++i) Item<UIText>("line " + i, area, 0, 40 * i, clickable: false);
+		foreach (var b in new[] { "button left", "button center", "button right" })
+			Item<UIText>("button text", Item<UIImage>(b, box, b == "button left" ? 100 : b == "button right" ? 600 : 350, 450), 0, 0, clickable: false);
+		return box;
+	}
+
 	public static void Activate(params Component[] roots) { foreach (var r in roots) r.gameObject.SetActive(true); }
 
 	public static void Frames(int count) { Engine.RunFrames(count); }
@@ -91,14 +104,15 @@ static class Scene
 		Assert.True(done(), "condition not reached in " + max + " frames");
 	}
 
-	// A press then a release at a point of the screen, in pixels from its top-left corner.
-	public static void Click(Vector2 pos)
+	// The mouse at a point of the screen in pixels from its top-left corner, held or not, for one frame.
+	public static void Mouse(float x, float y, bool held)
 	{
-		Input.SetMousePosition(new Vector3(pos.x, Screen.height - pos.y, 0));
-		Input.SetMouseButton(0, true);
-		Engine.RunFrame();
-		Input.SetMouseButton(0, false);
+		Input.SetMousePosition(new Vector3(x, Screen.height - y, 0));
+		Input.SetMouseButton(0, held);
 		Engine.RunFrame();
 	}
+
+	// A press then a release at a point of the screen, in pixels from its top-left corner.
+	public static void Click(Vector2 pos) { Mouse(pos.x, pos.y, true); Mouse(pos.x, pos.y, false); }
 	public static void Click(UIBaseItem item) { Click(item.ComputedRect.center); }
 }

@@ -74,30 +74,21 @@ public class SceneryTests
 	{
 		Scene.New();
 		var game = Scene.Game();
-		string[] names = { "BikeWipe3", "BikeWipe5", "BikeWipe7", "Subsin_Tasty", "Subsin_Nuggets", "Subsin_Klassik" };
-		var textures = names.SelectMany(n => new[] { n + "_Cadre", n + "_Wheel" }).Select(n => new Texture2D(8, 8) { name = n }).ToArray();
-		Func<Material> material = () => new Material(Shader.Find("Diffuse"));
-		var look = Scene.Add<BikeAppearance>("Bike Appearance", null, a => {
-			a.m_Opaque1 = material(); a.m_Transparent1 = material(); a.m_Wheel1 = material();
-			a.m_Opaque2 = material(); a.m_Transparent2 = material(); a.m_Wheel2 = material();
-			a.m_Textures = textures; a.m_BodyMaterial = material();
-			a.m_BodyTextures = Enumerable.Range(0, 4).Select(i => new Texture2D(8, 8)).ToArray();
-		});
+		var look = Menus.Look();
 		Scene.Activate(game, look);
 		Scene.Frames(1);
-		Func<string, Catalogue.Good> good = code => game.m_catalogue.goods.First(g => g.productcode == code);
 
-		game.m_account.set_key("rider", good("rider body red").Marker);		// as the shop's equip button does
-		game.BikeEquipment = good("subsin tasty").Marker;
-		game.BikeWanted = BikeAppearance.FromCode(good("subsin tasty").Marker);
+		game.m_account.set_key("rider", game.find_good("rider body red").Marker);		// as the shop's equip button does
+		game.BikeEquipment = game.find_good("subsin tasty").Marker;
+		game.BikeWanted = BikeAppearance.FromCode(game.find_good("subsin tasty").Marker);
 		Assert.Equal("Subsin_Tasty_Cadre", look.m_Opaque2.mainTexture.name);
 		Assert.Same(look.m_Opaque2.mainTexture, look.m_Transparent2.mainTexture);
 		Assert.Equal("Subsin_Tasty_Wheel", look.m_Wheel2.mainTexture.name);
 		Assert.Equal(1, look.ModelId);
 		Assert.Same(look.m_BodyTextures[(int)EBikerBody.red], look.m_BodyMaterial.mainTexture);
 
-		game.m_account.set_key("rider", good("rider body blue").Marker);
-		game.BikeWanted = BikeAppearance.FromCode(good("wipe7").Marker);
+		game.m_account.set_key("rider", game.find_good("rider body blue").Marker);
+		game.BikeWanted = BikeAppearance.FromCode(game.find_good("wipe7").Marker);
 		Assert.Equal("BikeWipe7_Cadre", look.m_Opaque1.mainTexture.name);
 		Assert.Equal("BikeWipe7_Wheel", look.m_Wheel1.mainTexture.name);
 		Assert.Equal(0, look.ModelId);

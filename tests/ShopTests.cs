@@ -24,7 +24,6 @@ public class ShopTests
 		desc1 = Menus.Get<UIText>("description 1");
 	}
 
-	static void Click(string item) { Scene.Click(UI.Item(item)); Scene.Frames(1); }
 	static bool Shown(string item) { return UI.Item(item).Visible; }
 	static string N(int n) { return string.Format("{0:#,#0}", n); }
 
@@ -35,36 +34,36 @@ public class ShopTests
 		Assert.Equal(("Wipe 3", "Free", N(1000)), (name.m_text, price.m_text, coins.m_text));
 		Assert.False(Shown("BoutonUnlockShop") || Shown("BoutonUnlockShopGris") || Shown("BoutonEquipShop"));	// owned and ridden
 
-		Click("BoutonTricks");
+		Menus.Click("BoutonTricks");
 		Assert.Equal(("Bar spin", "300", "Shake on the ground"), (name.m_text, price.m_text, desc1.m_text));
 		Assert.False(Shown("FlecheGaucheShop"));
 		Assert.True(Shown("FlecheDroiteShop"));
 
-		Click("BoutonBMX");
-		Click("FlecheDroiteShop");
+		Menus.Click("BoutonBMX");
+		Menus.Click("FlecheDroiteShop");
 		Assert.Equal(("Wipe 5", N(1000)), (name.m_text, price.m_text));
 		Assert.True(Shown("BoutonUnlockShop"));
-		Click("BoutonUnlockShop");
+		Menus.Click("BoutonUnlockShop");
 		Assert.Equal(0u, account.Coins);
 		Assert.True(account.test_marker("wipe5"));
 		Assert.Equal("wipe5", account.get_key("bike"));
 		Assert.Equal("0", coins.m_text);
 		Assert.False(Shown("BoutonUnlockShop"));
 
-		Click("FlecheDroiteShop");
+		Menus.Click("FlecheDroiteShop");
 		Assert.Equal(("Wipe 7", N(2500)), (name.m_text, price.m_text));
-		Click("BoutonUnlockShop");	// too dear: the coin packs instead
+		Menus.Click("BoutonUnlockShop");	// too dear: the coin packs instead
 		Assert.False(account.test_marker("wipe7"));
 		Assert.Equal(("20,000 coins", "---"), (name.m_text, price.m_text));
 		Assert.True(Shown("BoutonGetShop"));
 
-		Click("BoutonGetShop");	// the billing stand-in answers unpaid
+		Menus.Click("BoutonGetShop");	// the billing stand-in answers unpaid
 		Assert.Equal(0u, account.Coins);
 		Assert.Empty(GoogleIAB.purchases);
 		Assert.Equal("0", coins.m_text);
 
 		GoogleIAB.payNextPurchase();	// a test's own call: this one is paid
-		Click("BoutonGetShop");
+		Menus.Click("BoutonGetShop");
 		Assert.Equal(20000u, account.Coins);
 		Assert.Equal(N(20000), coins.m_text);
 		GoogleIAB.purchases.Clear();
@@ -75,10 +74,10 @@ public class ShopTests
 	public void PowerKeptForGoodLeavesTheRider()
 	{
 		Open(5000);
-		Click("BoutonPowers");
+		Menus.Click("BoutonPowers");
 		Assert.Equal("Booster", name.m_text);
 		UI.Page("shop page").GetComponent<MenuShop>().CurrentProductCode = "coins magnet";
-		Click("BoutonGetShop");
+		Menus.Click("BoutonGetShop");
 		Assert.True(account.test_marker("coins magnet"));
 		Assert.Equal(2000u, account.Coins);
 		Assert.Equal("rider body white", account.get_key("rider"));

@@ -4,14 +4,6 @@ using Xunit;
 
 public class ToolkitTests
 {
-	// The mouse at a point of the screen in pixels from its top-left corner, held or not, for one frame.
-	static void Mouse(float x, float y, bool held)
-	{
-		Input.SetMousePosition(new Vector3(x, Screen.height - y, 0));
-		Input.SetMouseButton(0, held);
-		Scene.Frames(1);
-	}
-
 	static Mesh LastMesh(int vertices)
 	{
 		return Resources.FindObjectsOfTypeAll(typeof(Mesh)).Cast<Mesh>().Last(m => m.vertices.Length == vertices);
@@ -141,11 +133,11 @@ public class ToolkitTests
 		UI.GoPage("shop page");
 		Scene.SettleUI();
 
-		Mouse(200, 75, true);						// on cell 1, then a drag of 125 screen pixels (250 design) to the left
-		for (int i = 1; i <= 5; ++i) Mouse(200 - 25 * i, 75, true);
+		Scene.Mouse(200, 75, true);						// on cell 1, then a drag of 125 screen pixels (250 design) to the left
+		for (int i = 1; i <= 5; ++i) Scene.Mouse(200 - 25 * i, 75, true);
 		Assert.Equal(-250, list.m_localCoord.x);
-		for (int i = 0; i < 10; ++i) Mouse(75, 75, true);
-		Mouse(75, 75, false);
+		for (int i = 0; i < 10; ++i) Scene.Mouse(75, 75, true);
+		Scene.Mouse(75, 75, false);
 		Assert.Empty(page.m_released);
 		Scene.Frames(240);							// cell 1 at the left edge: within the few pixels the rounding stops the spring
 		float settled = list.m_localCoord.x;
@@ -154,25 +146,25 @@ public class ToolkitTests
 		Assert.Equal(new Vector2(settled, 0), list.m_localCoord);
 		Assert.Equal(-settled / 2, bullet.m_localCoord.x, 0.5);
 
-		Mouse(150, 75, true);
-		for (int i = 1; i <= 6; ++i) Mouse(150 + 25 * i, 75, true);
+		Scene.Mouse(150, 75, true);
+		for (int i = 1; i <= 6; ++i) Scene.Mouse(150 + 25 * i, 75, true);
 		Assert.Equal(0, list.m_localCoord.x);
-		Mouse(-300, 75, true);
+		Scene.Mouse(-300, 75, true);
 		Assert.Equal(-800, list.m_localCoord.x);
-		Mouse(-300, 75, false);
+		Scene.Mouse(-300, 75, false);
 		Scene.Frames(240);
 		Assert.Equal(new Vector2(-800, 0), list.m_localCoord);
 		Assert.Equal(new Vector2(400, 0), bullet.m_localCoord);
 
-		Mouse(55, 160, true);
-		Mouse(65, 160, true);
-		Mouse(355, 160, true);
+		Scene.Mouse(55, 160, true);
+		Scene.Mouse(65, 160, true);
+		Scene.Mouse(355, 160, true);
 		Assert.Equal(new Vector2(360, 0), knob.m_localCoord);
 		Assert.Equal(1f, knob.RatioH);
-		Mouse(-45, 160, true);
+		Scene.Mouse(-45, 160, true);
 		Assert.Equal(new Vector2(0, 0), knob.m_localCoord);
-		Mouse(145, 160, true);
-		Mouse(145, 160, false);
+		Scene.Mouse(145, 160, true);
+		Scene.Mouse(145, 160, false);
 		Scene.Frames(2);
 		Assert.Equal(new Vector2(180, 0), knob.m_localCoord);
 		Assert.Equal(0.5f, knob.RatioH);

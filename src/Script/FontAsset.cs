@@ -41,7 +41,6 @@ public class BitmapFont : ScriptableObject
     public Color TextColor = Color.white;
 
     private System.Collections.Generic.Dictionary<int, BitmapChar> m_table;
-    private BitmapChar[] mem_chars;
 
     public Material PageMaterial
     {
@@ -58,13 +57,12 @@ public class BitmapFont : ScriptableObject
 
     BitmapChar glyph(char c)
     {
-        if (m_table == null || mem_chars != m_chars)
+        if (m_table == null)
         {
             m_table = new System.Collections.Generic.Dictionary<int, BitmapChar>();
             if (m_chars != null)
                 foreach (BitmapChar bc in m_chars)
                     m_table[bc.Id] = bc;
-            mem_chars = m_chars;
         }
         BitmapChar result;
         m_table.TryGetValue(c, out result);
@@ -84,18 +82,11 @@ public class BitmapFont : ScriptableObject
     {
         if (text == null)
             return string.Empty;
-        System.Text.StringBuilder sb = null;
-        for (int i = 0; i < text.Length; ++i)
-        {
-            if (glyph(text[i]) != null)
-            {
-                if (sb != null)
-                    sb.Append(text[i]);
-            }
-            else if (sb == null)
-                sb = new System.Text.StringBuilder(text, 0, i, text.Length);
-        }
-        return (sb == null) ? text : sb.ToString();
+        System.Text.StringBuilder sb = new System.Text.StringBuilder();
+        foreach (char c in text)
+            if (glyph(c) != null)
+                sb.Append(c);
+        return sb.ToString();
     }
 
     // taille du texte pour une hauteur de ligne donnee (0 : hauteur de la police)

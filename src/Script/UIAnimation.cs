@@ -1,9 +1,7 @@
 using System;
 using UnityEngine;
 
-/// <summary>
-/// fait glisser l'item entre sa place repliee et sa place deployee
-/// </summary>
+// fait glisser l'item entre sa place repliee et sa place deployee
 public class UIAnimation : MonoBehaviour {
 
     public Vector2 m_Reduced;

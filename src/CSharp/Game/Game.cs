@@ -134,7 +134,7 @@ public class Game : MonoBehaviour
 		set {
 			m_mode = value;
 			Slow = false;
-			if (m_mode != EGameMode.game && m_mode != EGameMode.tutorial) {
+			if (!Riding) {
 				Pause = true;		// the scene stands still behind the menu
 				m_inGameZik.Stop();
 				UI.GoPage("HOME");
