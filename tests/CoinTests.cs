@@ -43,9 +43,13 @@ public class CoinTests
 	[InlineData(3f, "coins magnet", 5u)]
 	public void CoinsCountTwiceWithTheBoosterAndTheMagnetPullsThoseOutOfReach(float height, string owned, uint expected)
 	{
-		var r = Ride.Build(owned);
+		var r = Ride.Build();
 		foreach (var spot in r.patterns.GetComponentsInChildren<Transform>(true).Where(t => t.name == "coin spot"))
 			spot.localPosition = new Vector3(6, height, 0);
+		r.Start(EGameMode.game);
+		r.bike.endgame(false);		// a first ride quit from the pause menu, then the power bought
+		r.game.GameMode = EGameMode.menu;
+		if (owned != null) r.game.m_account.set_marker(owned);
 		r.Start(EGameMode.game);
 		r.Until(() => r.body.position.x > 100);
 		Assert.Equal(expected, r.bike.grabbed_coins);

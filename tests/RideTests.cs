@@ -71,7 +71,8 @@ public class RideTests
 	{
 		var r = owned ? Ride.Build("barspin", "360") : Ride.Build();
 		r.Start(EGameMode.game);
-		r.Until(() => r.Speed > 25);
+		r.Until(() => { Input.AddAccelerationEvent(new Vector3(0, 0, -0.97f), 0.02f); return r.State != "run" || r.Speed > 25; });	// a phone held still
+		Assert.Equal("run", r.State);
 		r.Shake();
 		Assert.Equal(owned ? "bar spin" : "run", r.State);
 		Assert.True(r.Until(() => r.State == "run", 200));
@@ -93,6 +94,8 @@ public class RideTests
 		var r = Ride.Build();
 		r.Start(EGameMode.game);
 		r.Until(() => r.body.position.x > 30);
+		System.Func<int> jump = () => { int n = 0; r.Ramp(6); r.Until(() => r.body.position.y > 0.01f); r.Until(() => ++n > 0 && r.body.position.y <= 0.001f); return n; };
+		int air = jump();
 		r.Hit();
 		Assert.Equal("falling", r.State);
 		Assert.False(r.bike.gameObject.activeSelf);
@@ -111,6 +114,7 @@ public class RideTests
 		Assert.Equal("run", r.State);		// the revival rides through obstacles for its distance
 		Assert.True(r.Until(() => r.bike.RunMode == BikeMove.RunningMode.normal, 200));
 		Assert.Equal(EGameMode.game, r.game.GameMode);
+		Assert.InRange(jump(), air - 1, air + 1);		// the world's gravity is back
 		Assert.Equal("", r.Errors);
 	}
 

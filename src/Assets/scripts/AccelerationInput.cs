@@ -40,7 +40,7 @@ public class AccelerationInput
 		sample_cursor = 0;
 		for (int i = 0; i < 8; i++)
 		{
-			samples[i] = 0;
+			samples[i] = Input.acceleration.z;
 		}
 	}
 	

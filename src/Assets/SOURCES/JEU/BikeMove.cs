@@ -274,6 +274,7 @@ public class BikeMove : MonoBehaviour {
 		hud.m_bike = this;
 		if (Game.Instance.m_account.test_marker("coins booster"))
 			coin_factor = 2;
+		GetComponent<PlaneTrigger>().m_MagnetActive = Game.Instance.m_account.test_marker("coins magnet");
 		
 		f_jump = false;
 		f_shake = false;

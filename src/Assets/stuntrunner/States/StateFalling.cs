@@ -189,7 +189,7 @@ public class StateFalling : State<BikeMove>
 	void HandleOnAsleep(Rigidbody body)
 	{
 		f_anim_finished = true;	 //sync with the animation
-		Physics.gravity = -4.0f*Vector3.up;
+		Physics.gravity = gravitymem;
 		solobike.GetComponent<BodyReporter>().OnAsleep -= HandleOnAsleep;
 		soloperso.GetComponent<BodyReporter>().OnAsleep -= HandleOnAsleep;
 		m_machine.update();
