@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using System.Threading;
 using Stockage;
 using UnityEngine;
@@ -86,6 +88,16 @@ public class OnlineTests
 		NetworkInterface.GetAppVersion((s, code, display) => version = s + " " + code + " " + display);
 		Until(() => version != null);
 		Assert.Equal("OK 7 1.7", version);
+
+		// a picture fetched alone: its texture, or an error and none
+		var pictures = new List<string>();
+		NetworkInterface.GetPicture("http://127.0.0.1/picture/ff0000.png", (s, t) => pictures.Add(s + " " + t?.GetPixel(0, 0)));
+		NetworkInterface.GetPicture("http://127.0.0.1/picture/none", (s, t) => pictures.Add(s + " " + t));
+		Until(() => pictures.Count == 2);
+		Assert.Equal(new[] { "ERROR ", "OK " + new Color(1, 0, 0, 1) }, pictures.ToArray().OrderBy(p => p));
+		bool initialised = false;
+		NetworkInterface.Facebook.Init(() => initialised = true);
+		Until(() => initialised);
 
 		game.LinkToFacebook();
 		Until(() => game.fb_connected());

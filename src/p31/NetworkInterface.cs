@@ -140,7 +140,14 @@ public abstract class NetworkInterface {
 		return StartCoroutine(GetPictureRoutine(url, completionHandler));
 	}
 	private static IEnumerator GetPictureRoutine (string url, Action<string, Texture2D> completionHandler) {
-		yield return null;
+		GetPictureRequest request = new GetPictureRequest(url);
+		yield return request.Get();
+		if (request.Success) {
+			completionHandler("OK", request.Picture);
+		}
+		else {
+			completionHandler("ERROR", null);
+		}
 	}
 	
 	//
@@ -160,6 +167,9 @@ public abstract class NetworkInterface {
 
 		private static IEnumerator InitRoutine (Action completionHandler) {
 			FacebookCombo.init();
+			if (completionHandler != null) {
+				completionHandler();
+			}
 			yield break;
 		}
 		
