@@ -13,12 +13,14 @@ public static class Levels
 		Application.SetLevelBuilder(1, MainLevel);
 	}
 
-	// level 0: the Game (kept across levels) with Translate, and the Splash page whose SplashLoader loads level 1
+	// level 0: the Game (kept across levels) with Translate and a blank mission sound, and the Splash page whose SplashLoader loads level 1
 	public static void SplashLevel()
 	{
 		Camera();
 		var game = Inactive("Game", null);
-		JsonUtility.FromJsonOverwrite(Data("Game.json"), game.AddComponent<Game>());
+		var data = game.AddComponent<Game>();
+		JsonUtility.FromJsonOverwrite(Data("Game.json"), data);
+		data.m_SoundMission.clip = new AudioClip { name = "mission" };		// a blank placeholder: the data holds no sound
 		JsonUtility.FromJsonOverwrite(Data("Translate.json"), Inactive("Translate", game).AddComponent<Translate>());
 
 		var splash = Page("Splash");

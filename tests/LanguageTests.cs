@@ -11,7 +11,7 @@ public class LanguageTests
 	}
 
 	[Fact]
-	public void FrenchDeviceGetsFrenchTextsEnglishWhenMissingAndOnlyFrenchItems()
+	public void FrenchDeviceGetsFrenchTextsTheKeyWhenMissingEnglishWithoutATableAndOnlyFrenchItems()
 	{
 		Scene.New();
 		Application.SetDevice(Application.persistentDataPath, SystemLanguage.French);
@@ -39,11 +39,13 @@ public class LanguageTests
 		Scene.Frames(2);
 
 		Assert.Equal("OUI", Translate.translate("Yes"));
-		Assert.Equal("PLAY", Translate.translate("Play"));
-		Assert.Equal("unknown key", Translate.translate("unknown key"));
+		Assert.Equal("Play", Translate.translate("Play"));		// not in the French table: the key, and an error
+		Assert.Contains("not in translations :Play", Scene.Log.ToString());
 		Assert.Equal("Langue", title.m_text);
 		Assert.Equal("Penchez pour tourner", help.m_text);
 		Assert.Equal(new[] { false, true, false }, System.Array.ConvertAll(flags, f => f.gameObject.activeSelf && f.enabled));
 		Assert.Same(flags[1], page.find_under_pos(flags[1].ComputedRect.center));
+		Application.SetDevice(Application.persistentDataPath, SystemLanguage.German);		// no German table: English
+		Assert.Equal("PLAY", Translate.translate("Play"));
 	}
 }

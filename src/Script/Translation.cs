@@ -129,10 +129,6 @@ public class Translate : MonoBehaviour
                     return ti.text;
             }
         }
-        foreach (TranslationTable tt in tra.m_translations)
-            if (tt.language == SystemLanguage.English)
-                foreach (TranslationItem ti in tt.translations)
-                    if (ti.name == s) return ti.text;
        
         Debug.LogError("not in translations :" + s);
         

@@ -1,5 +1,5 @@
 // Stand-in for the prime31 Google Play Game Services plugin (PlayGameServices, GPGManager): the local player signs in
-// at once, nothing reaches Google, no licence is checked; what the game reports is kept for the tests to read.
+// at once, nothing reaches Google, the licence check always refuses; what the game reports is kept for the tests to read.
 using System;
 using System.Collections.Generic;
 
@@ -18,6 +18,7 @@ public static class PlayGameServices
 	{
 		s_signed_in = true;
 		GPGManager.raise_authentication_succeeded("local player");
+		GPGManager.raise_license_check_failed();		// a licence server stand-in always refuses
 	}
 
 	public static void showLeaderboards() { shownView = "leaderboards"; }
@@ -51,14 +52,19 @@ public static class PlayGameServices
 public static class GPGManager
 {
 	public static event Action<string> authenticationSucceededEvent;
-#pragma warning disable 67	// never raised: sign-in does not fail, no licence is checked, nobody signs out
-	public static event Action<string> authenticationFailedEvent;
 	public static event Action licenseCheckFailedEvent;
+#pragma warning disable 67	// never raised: sign-in does not fail, nobody signs out
+	public static event Action<string> authenticationFailedEvent;
 	public static event Action userSignedOutEvent;
 #pragma warning restore 67
 
 	internal static void raise_authentication_succeeded(string param)
 	{
 		if (authenticationSucceededEvent != null) authenticationSucceededEvent(param);
+	}
+
+	internal static void raise_license_check_failed()
+	{
+		if (licenseCheckFailedEvent != null) licenseCheckFailedEvent();
 	}
 }
