@@ -94,7 +94,7 @@ public class OnlineTests
 		NetworkInterface.GetPicture("http://127.0.0.1/picture/ff0000.png", (s, t) => pictures.Add(s + " " + t?.GetPixel(0, 0)));
 		NetworkInterface.GetPicture("http://127.0.0.1/picture/none", (s, t) => pictures.Add(s + " " + t));
 		Until(() => pictures.Count == 2);
-		Assert.Equal(new[] { "ERROR ", "OK " + new Color(1, 0, 0, 1) }, pictures.ToArray().OrderBy(p => p));
+		Assert.Equal(new[] { "ERROR ", "OK " + new Color(1, 0, 0, 1) }, pictures.OrderBy(p => p));
 		bool initialised = false;
 		NetworkInterface.Facebook.Init(() => initialised = true);
 		Until(() => initialised);

@@ -94,7 +94,7 @@ public class RideTests
 		var r = Ride.Build();
 		r.Start(EGameMode.game);
 		r.Until(() => r.body.position.x > 30);
-		System.Func<int> jump = () => { int n = 0; r.Ramp(6); r.Until(() => r.body.position.y > 0.01f); r.Until(() => ++n > 0 && r.body.position.y <= 0.001f); return n; };
+		System.Func<int> jump = () => { int n = 0; r.Ramp(6); r.Until(() => r.body.position.y > 0.01f); r.Until(() => { ++n; return r.body.position.y <= 0.001f; }); return n; };
 		int air = jump();
 		r.Hit();
 		Assert.Equal("falling", r.State);
