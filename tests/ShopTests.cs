@@ -82,4 +82,17 @@ public class ShopTests
 		Assert.Equal(2000u, account.Coins);
 		Assert.Equal("rider body white", account.get_key("rider"));
 	}
+
+	// a power whose marker has no "=N" (or no marker at all) is worth one
+	[Fact]
+	public void PowerWithoutMarkerCountsOne()
+	{
+		Open(5000);
+		Game.Instance.find_good("booster").markerName = null;
+		int owned = account.get_counter("booster");
+		UI.Page("shop page").GetComponent<MenuShop>().CurrentProductCode = "booster";
+		Menus.Click("BoutonGetShop");
+		Assert.Equal(owned + 1, account.get_counter("booster"));
+		Assert.Equal(4900u, account.Coins);
+	}
 }

@@ -110,7 +110,7 @@ public class MenuHome : MonoBehaviour
 		affichage_des_boutons_ggs();
 	}
 	
-	void OnAplicationFocus(bool f_focus)
+	void OnApplicationFocus(bool f_focus)
 	{
 		affichage_des_boutons_ggs();
 	}

@@ -68,7 +68,7 @@ namespace Catalogue
 		 */
 		public int Value {
 			get {
-				return (markerName.Contains("="))
+				return (!string.IsNullOrEmpty(markerName) && markerName.Contains("="))
 					? int.Parse( markerName.Split('=')[1] )
 					: 1;
 			}

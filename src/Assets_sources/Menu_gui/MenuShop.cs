@@ -616,12 +616,12 @@ public class MenuShop : MonoBehaviour
                     switch (p.category)
                     {
                         case Catalogue.Category.Bike:
-                            Game.Instance.BikeEquipment = p.Marker;
-                            Game.Instance.BikeWanted = BikeAppearance.FromCode(p.Marker);
+                            Game.Instance.BikeEquipment = p.productcode;
+                            Game.Instance.BikeWanted = BikeAppearance.FromCode(p.productcode);
                             break;
 
                         case Catalogue.Category.Riders:
-                            Game.Instance.m_account.set_key("rider", p.Marker);
+                            Game.Instance.m_account.set_key("rider", p.productcode);
                             break;
 
                         default:
