@@ -45,7 +45,7 @@ namespace Filtres
 			time = ntime;
 			
 			if (dtime > 0)
-				s = s + (e - s) * (dtime / tau);
+				s = s + (e - s) * Mathf.Min(dtime / tau, 1f);
 		}
 	}
 }

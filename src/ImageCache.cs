@@ -96,7 +96,7 @@ namespace UICache
 			tbl_vertices[offset + 3].y = ymin;
 			
 			
-			tbl_flags[offset >> 2] = xmax != 0 && ymax != 0;
+			tbl_flags[offset >> 2] = newrect.width != 0 && newrect.height != 0;
 			
 			f_dirty = true;
 		}
@@ -184,6 +184,12 @@ namespace UICache
 				material.SetPass(0);
 				Graphics.DrawMeshNow(m_mesh, localToWorldMatrix);
 			}
+		}
+		
+		public void destroy()
+		{
+			if (m_mesh != null)
+				UnityEngine.Object.Destroy(m_mesh);
 		}
 		
 		public void draw(Material material)
@@ -335,6 +341,8 @@ namespace UICache
 		UIMesh get_mesh(int depth, Material mat)
 		{
 			Dictionary<Material, UIMesh> dico = get_depth(depth);
+			if (mat == null)
+				return new UIMesh();	// no shader: kept out of the display
 			
 			if (!dico.ContainsKey(mat))
 			{
@@ -486,6 +494,8 @@ namespace UICache
 		public void rebuild()
 		{
 			m_dico_mesh.Clear();
+			foreach(UIMesh mesh in m_dico_display.Keys)
+				mesh.destroy();
 			m_dico_display.Clear();
 
 			buildcache(m_root, 0);

@@ -10,6 +10,7 @@ public class DialogTests
 		var game = Scene.Add<Game>("Game");
 		var translate = Scene.Add<Translate>("Translate", null, t => t.m_translations = new[] { new TranslationTable { language = SystemLanguage.English, translations = new[] {
 			new TranslationItem { name = "quit?", text = "Leave the ride?%Coins are kept" },
+			new TranslationItem { name = "long", text = "1%2%3%4%5" },
 			new TranslationItem { name = "Yes", text = "YES" }, new TranslationItem { name = "No", text = "NO" } } } });
 		var page = Scene.Page("HOME");
 		var box = Scene.MessageBox();
@@ -35,5 +36,10 @@ public class DialogTests
 		Assert.Equal(UIDialog.RetButton.Right, pressed);
 		Assert.False(box.enabled);
 		Assert.True(page.HasFocus);
+
+		UIDialog.Instance.ShowMessage("long", "Yes", "No", b => pressed = b);	// more lines than the area holds
+		Scene.Frames(2);
+		Assert.Equal(new[] { "1", "2", "3" }, System.Array.ConvertAll(lines, l => l.m_text));
+		Assert.True(box.HasFocus);
 	}
 }

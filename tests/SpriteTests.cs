@@ -80,11 +80,17 @@ public class SpriteTests
 			new ColorKeyFrame { time = 0, color = new Color(1, 0, 0, 1) },
 			new ColorKeyFrame { time = 0.5f, color = new Color(0, 1, 0, 1) },
 			new ColorKeyFrame { time = 1, color = new Color(0, 0, 1, 0) } };
-		Scene.Activate(sprite);
+		var late = NewSprite("late smoke");
+		late.gameObject.AddComponent<SpriteAnim>().m_colors = new[] {
+			new ColorKeyFrame { time = 0.5f, color = new Color(1, 0, 0, 1) },
+			new ColorKeyFrame { time = 1, color = new Color(0, 0, 1, 1) } };
+		Scene.Activate(sprite, late);
 		sprite.SpriteSheet = Sheet("Smoke", false);
+		late.SpriteSheet = Sheet("Smoke", false);
 
 		Scene.Frames(6);		// 0.1 s: a quarter of the sheet
 		AssertColor(new Color(0.5f, 0.5f, 0, 1), sprite.m_MatRef.color);
+		AssertColor(new Color(1, 0, 0, 1), late.m_MatRef.color);		// before its first key
 		Scene.Frames(12);		// 0.3 s
 		AssertColor(new Color(0, 0.5f, 0.5f, 0.5f), sprite.m_MatRef.color);
 		Scene.Frames(30);

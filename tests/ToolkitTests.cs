@@ -21,8 +21,12 @@ public class ToolkitTests
 		text.m_textHeight = 40;
 		text.m_text = "AV\u00e9W";
 		var image = Scene.Item<UIImage>("coin", page, 300, 50, 64, 32);
+		var bare = Scene.Item<UIText>("no font", page, 100, 150, clickable: false);
+		bare.m_font = null;
+		bare.m_text = "AV";
 		Scene.Activate(page);
 		Scene.Frames(2);
+		Assert.DoesNotContain("Exception", Scene.Log.ToString());
 
 		Assert.Equal("AVW", text.m_text);
 		Assert.Equal(new Vector2(64, 40), text.LocalSize);
@@ -41,7 +45,9 @@ public class ToolkitTests
 		Assert.Equal(new Vector3(134, 90, 0), LastMesh(12).vertices[6]);
 		Assert.Equal(Vector3.zero, LastMesh(12).vertices[10]);
 		text.m_text = "AVWAV";
+		bare.m_text = "AVW";
 		Scene.Frames(1);
+		Assert.DoesNotContain("Exception", Scene.Log.ToString());
 		Assert.Equal(5, text.m_patch.m_count);
 		Assert.Equal(new Vector3(178, 50, 0), LastMesh(20).vertices[16]);
 	}
@@ -161,6 +167,7 @@ public class ToolkitTests
 		Scene.Mouse(355, 160, true);
 		Assert.Equal(new Vector2(360, 0), knob.m_localCoord);
 		Assert.Equal(1f, knob.RatioH);
+		Assert.Equal(0f, knob.RatioVector.y);		// as tall as its track
 		Scene.Mouse(-45, 160, true);
 		Assert.Equal(new Vector2(0, 0), knob.m_localCoord);
 		Scene.Mouse(145, 160, true);

@@ -48,6 +48,8 @@ public class AtlasMaterial : Material
 		if (m_texture.alpha != null) {
 			SetTexture("_AlphaTex",m_texture.alpha);
 		}
+		else
+			SetTexture("_AlphaTex",null);
 	}
 	
 	private void reset_window()

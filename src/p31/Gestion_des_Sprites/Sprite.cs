@@ -275,5 +275,7 @@ public class Sprite : MonoBehaviour
 		ensure_links();
 		if( m_ManagerRef )
 			m_ManagerRef.removeSprite(this);
+		if( Application.isPlaying )
+			Destroy( m_MatRef );		// the instance made by renderer.material
 	}
 }

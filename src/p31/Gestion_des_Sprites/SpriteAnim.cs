@@ -54,6 +54,8 @@ public class SpriteAnim : MonoBehaviour {
 		}
 		
 		reset_color();
+		if( t < a.time )
+			return a.color;
 		
 		return color(t);
 	}

@@ -39,7 +39,8 @@ public class SpriteManager : MonoBehaviour {
 	public void removeSprite( Sprite sprite ) 
 	{
 		m_Sprites.Remove( sprite );
-		sprite.renderer.enabled = false;
+		if( sprite != null )
+			sprite.renderer.enabled = false;
 	}
 		
 	void Update()

@@ -316,8 +316,8 @@ public class UISlidingPanel : UIArea, UIIDragItem {
     private void solve_over(ref float x, ref float xp, float w0, float khi)
     {
         float dt = UI.DeltaTime;
-        float r1 = -khi * w0 + w0 * Mathf.Sqrt(khi - 1);
-        float r2 = -khi * w0 - w0 * Mathf.Sqrt(khi - 1);
+        float r1 = -khi * w0 + w0 * Mathf.Sqrt(khi * khi - 1);
+        float r2 = -khi * w0 - w0 * Mathf.Sqrt(khi * khi - 1);
         float A = x + (r1 * x - xp) / (r2 - r1);
         float B = -(r1 * x - xp) / (r2 - r1);
         x = A * Mathf.Exp(r1 * dt) + B * Mathf.Exp(r2 * dt);

@@ -41,7 +41,7 @@ public class UIText : UIBaseItem {
                     return true;
             if (base.DirtyContent)
                 return true;
-            if (m_text != mem_text)
+            if (m_text != mem_text && m_font != null)
                 m_text = m_font.filter_string(m_text);
             if (m_text != mem_text)
                 return true;
@@ -73,9 +73,12 @@ public class UIText : UIBaseItem {
     {
         if (DirtyContent)
         {
-            m_text = m_font.filter_string(m_text);
+            if (m_font != null)
+            {
+                m_text = m_font.filter_string(m_text);
 
-            mem_size = m_font.CalculateSize(m_text, m_textHeight);
+                mem_size = m_font.CalculateSize(m_text, m_textHeight);
+            }
             mem_text = m_text;
             mem_height = m_textHeight;
             mem_OverrideColor = m_OverrideColor;
@@ -92,7 +95,7 @@ public class UIText : UIBaseItem {
             m_rect.x -= m_rect.width / 2;
         resize_bitmap_string();
 
-        if (m_patch != null)
+        if (m_patch != null && m_bitmap_string_display != null)
         {
             int size = m_bitmap_string_display.pos.Length;
             if (size <= m_patch.m_count)

@@ -53,8 +53,8 @@ public class UIDialog : UIRootItem
      
         string[] lines = Translate.translate(m_Message).Split( new char[] { '%' } );
      
-        int offset = (all.Length - lines.Length)/2;
-        for(int i = 0; i < lines.Length; ++i)
+        int offset = Mathf.Max(0, (all.Length - lines.Length)/2);
+        for(int i = 0; i < lines.Length && i + offset < all.Length; ++i)
         {
             all[i+offset].m_text = lines[i];
         }

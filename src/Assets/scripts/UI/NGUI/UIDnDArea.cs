@@ -72,8 +72,8 @@ public class UIDnDArea : UIArea, UIIDragItem
 			float max_y=m_parent.m_h-this.m_h;
 			newpos.x=Mathf.Clamp(newpos.x,0,max_x);
 			newpos.y=Mathf.Clamp(newpos.y,0,max_y);
-            m_ratio.x = newpos.x / max_x;
-            m_ratio.y = newpos.y / max_y;
+            m_ratio.x = max_x > 0 ? newpos.x / max_x : 0f;
+            m_ratio.y = max_y > 0 ? newpos.y / max_y : 0f;
 			return newpos;
 		}
 		else

@@ -45,7 +45,8 @@ public class UIIndicator : MonoBehaviour
 				float vx = (dw>0) ? (-m_Slider.m_localCoord.x / dw) : 0;
 				float vy = (dh>0) ? (-m_Slider.m_localCoord.y / dh) : 0;
 				SliderPos = new Vector2(vx,vy);
-			} catch {
+			} catch (System.Exception e) {
+				Debug.LogException(e);
 			}
 		}
 	}
