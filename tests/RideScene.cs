@@ -93,7 +93,7 @@ class Ride
 			Scene.Item<UIText>(powers[i] + " count", r.Button(powers[i], 200 + 120 * i, 540, 80, 80), 0, 0, clickable: false);
 		foreach (var t in new[] { "twist", "distance_value", "score_value", "good stunt" })
 			Scene.Item<UIText>(t, r.page, 300, 10, clickable: false).enabled = t != "good stunt";
-		foreach (var i in new[] { "here up", "here dn", "here jump", "help rotate", "tutorial up", "tutorial dn", "tutorial rotate",
+		foreach (var i in new[] { "here up", "here dn", "here jump", "help rotate", "help shake", "tutorial up", "tutorial dn", "tutorial rotate",
 				"tutorial shake", "tutorial jump", "tutorial label" })
 			Scene.Item<UIImage>(i, r.page, 300, 300, clickable: false);
 		var pause = Scene.Item<UIArea>("CadrePause", r.page, 200, 100, 480, 400, false);

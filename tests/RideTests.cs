@@ -38,9 +38,9 @@ public class RideTests
 	}
 
 	[Theory]
-	[InlineData(30, "front flip", "FRONT FLIP")]
-	[InlineData(-30, "back flip", "BackFlip")]
-	public void TiltInTheAirFlipsAndLandingCreditsTheFlip(float tilt, string flip, string shown)
+	[InlineData(30, "front flip", "FRONT FLIP", "FrontFlip")]
+	[InlineData(-30, "back flip", "BackFlip", "BackFlip")]
+	public void TiltInTheAirFlipsAndLandingCreditsTheFlip(float tilt, string flip, string shown, string figure)
 	{
 		var r = Ride.Build();
 		r.Start(EGameMode.game);
@@ -54,7 +54,7 @@ public class RideTests
 		Assert.Equal(flip, r.State);
 
 		Assert.True(r.Until(() => r.State == "run", 200));
-		Assert.Equal(r.game.CoinsForFigure("FrontFlip"), r.bike.grabbed_coins);
+		Assert.Equal(r.game.CoinsForFigure(figure), r.bike.grabbed_coins);
 		Assert.Equal(shown, r.Item<UIText>("good stunt").m_text);
 		Assert.True(r.Item<UIText>("good stunt").enabled);
 		Scene.Frames(1);
@@ -86,6 +86,18 @@ public class RideTests
 		Assert.Equal(owned ? r.game.CoinsForFigure("BarSpin") + r.game.CoinsForFigure("360") : 0, r.bike.grabbed_coins);
 		Assert.Equal(owned ? "360" : null, r.Item<UIText>("good stunt").m_text);
 		Assert.Equal("", r.Errors);
+	}
+
+	// the heading correction tells whether the bike is still far from the heading asked
+	[Fact]
+	public void HeadingCorrectionReportsAHeadingFarFromTheOneAsked()
+	{
+		var r = Ride.Build();
+		var heading = new BikeMove.ConfigCorrection(false, false, true, 0f);
+		r.body.rotation = Quaternion.Euler(0, 150, 0);
+		Assert.True(r.bike.correction_new(heading));
+		r.body.rotation = Quaternion.Euler(0, 92, 0);
+		Assert.False(r.bike.correction_new(heading));
 	}
 
 	[Fact]

@@ -86,7 +86,10 @@ public class GameplayPatterns : MonoBehaviour
 			alllists[gpblock.m_Difficulty].Add(child.gameObject);
 		}
 		//fill LevelBlocks for all difficulty found
-		m_level_blocks = new LevelBlocks[alllists.Keys.Count];
+		int num_difficulties = 0;
+		foreach(int d in alllists.Keys)
+			num_difficulties = Mathf.Max(num_difficulties, d+1);
+		m_level_blocks = new LevelBlocks[num_difficulties];
 		foreach(var x in alllists)
 		{
 			m_level_blocks[x.Key] = new LevelBlocks();
@@ -110,7 +113,7 @@ public class GameplayPatterns : MonoBehaviour
 		
 		m_current_start_id = start_id;
 		m_difficulty = 0;
-		m_partition_index = m_Difficulties[m_difficulty].m_Partition.Length-1-m_NumBlocksBefore; // Fill the first with 0 difficulty
+		m_partition_index = (int)Mathf.Repeat(m_Difficulties[m_difficulty].m_Partition.Length-1-m_NumBlocksBefore, m_Difficulties[m_difficulty].m_Partition.Length); // Fill the first with 0 difficulty
 		
 		for(int i=0;i<count;i++)
 			m_todisplay[i] = get_block(i+start_id);
@@ -262,6 +265,7 @@ public class GameplayPatterns : MonoBehaviour
 		    m_bikeTrigger = m_bikeTransform.GetComponent<PlaneTrigger>();
 		    reset_all();
 		    foreach(var b in m_todisplay) if(b != null) m_bikeTrigger.remove(b.GetComponent<GameplayBlock>().m_coin_objects);
+		    System.Array.Clear(m_todisplay, 0, m_todisplay.Length);
 		    hide_all_blocks();
 		    first_fill_blocks();
         }

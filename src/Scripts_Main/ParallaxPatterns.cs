@@ -38,7 +38,7 @@ public class ParallaxPatterns : MonoBehaviour {
 		float dif = campos - initial_campos;
 		float scroll = dif * (1f - scrollingRate);
 		float spacing = dif - scroll;
-		int idref = (int)spacing / (int)blocSize;
+		int idref = (int)(spacing / blocSize);
 
 		if (idref != mem_idref) {
 			mem_idref = idref;

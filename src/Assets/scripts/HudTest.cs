@@ -101,7 +101,7 @@ public class HudTest : MonoBehaviour
 		gui_arrowup = UI.SubItem<UIImage>(root, "here up");
 		gui_arrowdn = UI.SubItem<UIImage>(root, "here dn");
 		gui_arrowjump = UI.SubItem<UIImage>(root, "here jump");
-		gui_help_shake = UI.SubItem<UIImage>(root, "help rotate");
+		gui_help_shake = UI.SubItem<UIImage>(root, "help shake");
 		gui_help_rotate = UI.SubItem<UIImage>(root, "help rotate");
 		
 		reset_tuto_buttons();
@@ -194,7 +194,7 @@ public class HudTest : MonoBehaviour
 		||	franchit(old_dist, d, 1)) {
 			update_buttons();
 		}
-		if (franchit(old_dist, d, m_HudDistanceHelperArrows) || franchit(old_dist, d, m_HudDistanceHelperArrows)) {
+		if (franchit(old_dist, d, m_HudDistanceHelperArrows) || franchit(d, old_dist, m_HudDistanceHelperArrows)) {
 			update_help_arrows();
 		}
 		old_dist = d;

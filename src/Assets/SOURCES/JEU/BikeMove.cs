@@ -190,6 +190,7 @@ public class BikeMove : MonoBehaviour {
 		stm.go("fly");
 		grabbed_coins = 0;
 		distance_atteinte = 0;
+		position_measure = 0;
 		target_speed = 30f;
 		stunt_coins = 0;
 		played_stunts.Clear();
@@ -323,8 +324,9 @@ public class BikeMove : MonoBehaviour {
 	void update_fps() {
 		if (fps_max == 0)		
 			fps_max = Screen.currentResolution.refreshRate;
-		int delta = Time.frameCount - fps_lastframe;
-		fps_lastframe = Time.frameCount;
+		int frame = Mathf.FloorToInt(Time.realtimeSinceStartup * fps_max);	// en trames de l'ecran
+		int delta = frame - fps_lastframe;
+		fps_lastframe = frame;
 		if (delta <= 0)
 			return;
 		if (enabled && Game.Instance.Pause == false) {
@@ -579,7 +581,7 @@ public class BikeMove : MonoBehaviour {
 		float consigne = cap + 90f;
 		float newcap = Mathf.MoveTowardsAngle(cap0, consigne, Time.fixedDeltaTime * speedrot);
 		result = Quaternion.AngleAxis(newcap - cap0, Vector3.up) * rot;
-		return Mathf.Abs(newcap - cap0) > slowdownmargin; 
+		return Mathf.Abs(Mathf.DeltaAngle(newcap, consigne)) > slowdownmargin; 
 	}
 	
 	#region timer

@@ -154,7 +154,7 @@ public class TutorialTriggerManager : MonoBehaviour
 			++m_id_in_list;
 		}
 
-		for (int i = 0; i < m_assoc.Count; ++i)
+		for (int i = m_assoc.Count - 1; i >= 0; --i)	// an assoc may remove itself
 		{
 			m_assoc[i].update(m_mem_pos, bike_pos);
 		}

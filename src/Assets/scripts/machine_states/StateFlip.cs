@@ -53,7 +53,7 @@ public class StateFlip : State<BikeMove>
         string idAnimation = initial_torque<0.0f?"BackFlip":"FrontFlip";
         tours = Mathf.FloorToInt( ( Mathf.Abs(angle) + 45 ) / 360.0f );
         
-        bike.stunt_coins += (uint)tours*Game.Instance.CoinsForFigure("FrontFlip");
+        bike.stunt_coins += (uint)tours*Game.Instance.CoinsForFigure(idAnimation);
         
         for(int i=0; i<tours;i++)
         {
