@@ -340,9 +340,9 @@ namespace UICache
 		
 		UIMesh get_mesh(int depth, Material mat)
 		{
-			Dictionary<Material, UIMesh> dico = get_depth(depth);
 			if (mat == null)
 				return new UIMesh();	// no shader: kept out of the display
+			Dictionary<Material, UIMesh> dico = get_depth(depth);
 			
 			if (!dico.ContainsKey(mat))
 			{
