@@ -87,7 +87,7 @@ public class BikeStateMachine : StateMachine<BikeMove>
 
     static Action<BikeMove> action_landingrun = (bike) => bike.rate_stunt();
 
-    static Transit<StateLanding,BikeMove>.ConditionDelegate routage_lasrainbows =
+    static Transit<StateLanding,BikeMove>.ConditionDelegate routage_landingfly =
         (BikeMove target, StateMachine<BikeMove> machine, StateLanding state) => 
     {
         return !target.f_contact_av && !target.f_contact_ar;
@@ -219,7 +219,7 @@ public class BikeStateMachine : StateMachine<BikeMove>
         }
         Transition<StateLanding>("landing","manual",routage_landingmanual,action_landingmanual);
         Transition<StateLanding>("landing","run",routage_landingrun,action_landingrun);
-        Transition<StateLanding>("landing","fly",routage_lasrainbows,null);
+        Transition<StateLanding>("landing","fly",routage_landingfly,null);
         Transition<StateFlip>("front flip","landing",routage_frontflip_land,null);
         Transition<StateFlip>("back flip","landing",routage_backflip_land,null);
         Transition<StateBunnySpin>("bunny hop","run",routage_bunny_run,null);
