@@ -568,7 +568,7 @@ public class UIRootItem : UIImage, IComparer<UIRootItem>
     {
 	}
 	
-	internal static Weak<UIRootItem> s_focus = (Weak<UIRootItem>)(UIRootItem)null;
+	internal static Weak<UIRootItem> s_focus = null;
 	public bool HasFocus
 	{
 		get
@@ -577,7 +577,7 @@ public class UIRootItem : UIImage, IComparer<UIRootItem>
 		}
 		set
 		{
-			s_focus = (Weak<UIRootItem>)this;
+			s_focus = this;
 		}
 	}
 	
@@ -879,7 +879,7 @@ public class UIRootItem : UIImage, IComparer<UIRootItem>
 	
     public void open_dialog()
     {
-    	Parent = (UIRootItem)s_focus;
+    	Parent = s_focus;
     	Display(true);
     }
     
@@ -901,16 +901,16 @@ public class UIRootItem : UIImage, IComparer<UIRootItem>
     	if (HasFocus)
     	{
     		if (Parent != null && Parent.enabled)
-    			s_focus = (Weak<UIRootItem>)Parent;
+    			s_focus = Parent;
     		else
     		{
-				s_focus = (Weak<UIRootItem>)(UIRootItem)null;
+				s_focus = null;
 				foreach(UnityEngine.Object o in UnityEngine.Object.FindObjectsOfType(typeof(UIRootItem)))
 				{
 					UIRootItem page = (UIRootItem)o;
 					if (page.enabled)
 					{
-						s_focus = (Weak<UIRootItem>)page;
+						s_focus = page;
 						break;
 					}
 				}
