@@ -38,7 +38,7 @@ public class AccelerationInput
 	void reset_samples()
 	{
 		sample_cursor = 0;
-		for (int i = 0; i < 8; i++)
+		for (int i = 0; i < sampling_countdown_init; i++)
 		{
 			samples[i] = Input.acceleration.z;
 		}

@@ -59,7 +59,7 @@ public class TerrainPatterns : MonoBehaviour {
 		}
 		
 		float p = m_camera_tracking.target.position.x;
-		int  a = (int)p / (int)12 - 1;
+		int  a = (int)p / (int)bloc_size - 1;
 		
 		Vector3 v = m_trackCollider.transform.position;
 		float y = a * bloc_size;
@@ -75,7 +75,7 @@ public class TerrainPatterns : MonoBehaviour {
 		if( !gameObject.activeInHierarchy ) return;
 			
 		float p = m_camera_transform.position.x;
-		int col = (int)p / (int)12;
+		int col = (int)p / (int)bloc_size;
 			
 		int c = patterns.Length;
 		for( int j =0; j < c ; j++) {

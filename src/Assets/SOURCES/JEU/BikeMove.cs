@@ -232,7 +232,7 @@ public class BikeMove : MonoBehaviour {
 		colliderAR = roueAr.collider;
 		
 		StuntsOnModel model_allow = null;
-		var bv = (EBikeAppearance) (istutorial? 0: (int) Game.Instance.BikeVisual);
+		var bv = istutorial ? EBikeAppearance.wipe3 : Game.Instance.BikeVisual;
 		foreach(var e in Game.Instance.m_AllowedStunts) {
 			if (e.Model == bv)
 				model_allow = e;
@@ -577,7 +577,7 @@ public class BikeMove : MonoBehaviour {
 	// corrige le "in place" un cap -- output dans result, rend true si l'??cart ?? la cible est > slowdownmargin
 	bool corr_cap (float cap, Quaternion rot, out Quaternion result) {
 		Quaternion rot0 = m_body.rotation;
-		float cap0 = 114.59156f * Mathf.Atan2(rot0.y, rot0.w);
+		float cap0 = 2f * Mathf.Rad2Deg * Mathf.Atan2(rot0.y, rot0.w);
 		float consigne = cap + 90f;
 		float newcap = Mathf.MoveTowardsAngle(cap0, consigne, Time.fixedDeltaTime * speedrot);
 		result = Quaternion.AngleAxis(newcap - cap0, Vector3.up) * rot;
