@@ -167,8 +167,8 @@ public class PlaneTrigger : MonoBehaviour {
 	void compute (Dictionary<GameObject, MySphere> spheres, ref List<MySphere> collisions) {
 		float height = 0.3f*0.5f + 0.15f;
 	
-		float minz = base.gameObject.transform.position.z - height;
-		float maxz = base.gameObject.transform.position.z + height;
+		float minz = transform.position.z - height;
+		float maxz = transform.position.z + height;
 	
 		foreach (MySphere item in spheres.Values) {
 			if (item.coin.Visible == false) continue;

@@ -101,10 +101,10 @@ public class UIImage: UIBaseItem
         }
         if (m_image!=null)
         {
-            m_texture_rect.x = ((float)m_imageRect.x)/((float)m_image.width);
-            m_texture_rect.y = ((float)m_imageRect.y)/((float)m_image.height);
-            m_texture_rect.width = ((float)m_imageRect.width)/((float)m_image.width);
-            m_texture_rect.height = ((float)m_imageRect.height)/((float)m_image.height);
+            m_texture_rect.x = m_imageRect.x / m_image.width;
+            m_texture_rect.y = m_imageRect.y / m_image.height;
+            m_texture_rect.width = m_imageRect.width / m_image.width;
+            m_texture_rect.height = m_imageRect.height / m_image.height;
             m_localsize.x = m_imageRect.width;
             m_localsize.y = m_imageRect.height;
         }

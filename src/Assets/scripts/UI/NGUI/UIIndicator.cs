@@ -37,7 +37,6 @@ public class UIIndicator : MonoBehaviour
 	// Update is called once per frame
 	void Update () {
 		if (m_Clipper!=null)
-		if (m_Clipper!=null)
 		{
 			try {
 				float dw = Mathf.Max(0, m_Slider.m_w-m_Clipper.m_w);
