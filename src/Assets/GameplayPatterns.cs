@@ -246,8 +246,7 @@ public class GameplayPatterns : MonoBehaviour
 	{
 		get
 		{
-			int r = m_reservoir_pieces + Mathf.FloorToInt((m_bikeTransform.position.x-m_last_emission_dist)*m_CoinDistributionCount/m_CoinDistributionDistance);
-			return r;
+			return m_reservoir_pieces + Mathf.FloorToInt((m_bikeTransform.position.x-m_last_emission_dist)*m_CoinDistributionCount/m_CoinDistributionDistance);
 		}
 	}
 	void emitted(int num_emitted)

@@ -77,12 +77,8 @@ public class BikeSounds : MonoBehaviour
   	if (m_body == null)  return;
   	
   	float speed = m_body.velocity.magnitude;
-	float v1;
-
-	v1 = speed1;
 	
-	
-	if (speed < v1)  pitch = pitch1 * speed / v1;
+	if (speed < speed1)  pitch = pitch1 * speed / speed1;
 	else             pitch = pitch1;
 	
 	m_primary.pitch = pitch;

@@ -169,8 +169,7 @@ public class HudTest : MonoBehaviour
 	
 	void info(string name, bool f_supported)
 	{
-		string bug = string.Format("{0}:{1}", name, f_supported);
-		Debug.Log(bug);
+		Debug.Log(string.Format("{0}:{1}", name, f_supported));
 	}
 	
 	bool franchit(float x0, float x1, float threshold)

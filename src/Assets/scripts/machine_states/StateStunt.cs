@@ -83,9 +83,8 @@ public class StateStunt : State<BikeMove>
         body = bike.m_body;
         float myduration = compute_duration();
 
-        List<string> candidats = bike.air_stunts.FindAll( (string obj) =>
+        List<string> candidats = bike.air_stunts.FindAll( (string an) =>
         {
-            string an = obj;
             float lan = m_machine.m_target.animation[an].speed;
             float duan = m_machine.m_target.animation[an].length/lan;
             return (duan < myduration*1.1f);
