@@ -272,7 +272,7 @@ public class MenuShop : MonoBehaviour
 
     void changement_du_bouton(Catalogue.Good good)
     {
-        bool b_canbuy = canbuy(good,true); // on consid√®re qu'on peut acheter si l'on a PAS ASSEZ DE MONNAIE
+        bool b_canbuy = canbuy(good,true); // on considère qu'on peut acheter si l'on a PAS ASSEZ DE MONNAIE
         bool b_caneq = canequip(good);
         bool b_alreadybought = alreadybought(good);
 
@@ -664,7 +664,7 @@ public class MenuShop : MonoBehaviour
     {
         gui_product_renderer.enabled = f_enable;
         m_shop_camera.enabled = f_enable;
-        m_shop_camera.gameObject.SetActive(f_enable); // ACTION KING KONG! pour √©viter les 2 cams et la norme verte sans raison
+        m_shop_camera.gameObject.SetActive(f_enable); // ACTION KING KONG! pour éviter les 2 cams et la norme verte sans raison
         if (!f_enable)
         {
             Transform shopstuff = GameObject.Find("ShopObjects").transform;

@@ -5,9 +5,9 @@ using System.Collections.Generic;
 public class BikeMove : MonoBehaviour {
 	
 	const float inclinaisonbike = 0.0f;				// inclinaison des roues, au repos (sur le plan)
-	const float dist_ralentissement = 50f;			// distance de pr??vention du d??but du ralentissement avant la limite de fin de duration des power-ups
-	const float slowdownmargin = 10f;				// en degr??s, ou en Km/h, seuil de too fast ou too slow sur le grain du feedback sonore
-	const float brakeacc = 200f;					// acc??l??ration max possible du freinage lors de RAZ de speedup
+	const float dist_ralentissement = 50f;			// distance de prévention du début du ralentissement avant la limite de fin de duration des power-ups
+	const float slowdownmargin = 10f;				// en degrés, ou en Km/h, seuil de too fast ou too slow sur le grain du feedback sonore
+	const float brakeacc = 200f;					// accélération max possible du freinage lors de RAZ de speedup
 	Transform roueAv;								// roue av
 	Transform roueAr;								// roue ar
 	Collider colliderAV,colliderAR;					// collider des roues
@@ -17,12 +17,12 @@ public class BikeMove : MonoBehaviour {
 	internal bool f_contact_av,f_contact_ar;		// contact des deux roues
 	internal bool f_wheel_collision,f_body_collision;	// collision d'une roue ou du corps avec un composant (pas le sol)
 	internal bool f_tremplin,f_jump;				// saut
-	internal bool f_shake,f_roll_left,f_roll_right,f_prev_track,f_next_track;		// autres lev??es de drapeaux
+	internal bool f_shake,f_roll_left,f_roll_right,f_prev_track,f_next_track;		// autres levées de drapeaux
 	internal float twist;							// mise en torsion du guidon
-	internal BikeStateMachine stm;					// machine d'??tat principale du controleur velo
+	internal BikeStateMachine stm;					// machine d'état principale du controleur velo
 	internal AnimControl2 anim_controller;			// controleur audio ET video
 	internal HudTest hud;							// lien avec le furon
-	internal BikeSounds sound;						// sons associ??s souris droite
+	internal BikeSounds sound;						// sons associés souris droite
 	internal bool f_need_ground_fx;					// demande effet sonore rebondissement sur les tremplins
 	
 	public Transform m_FallingBike = null;			// collision velo au sol
@@ -50,8 +50,8 @@ public class BikeMove : MonoBehaviour {
 	int fps_max;									// fps max
 	
 	int position_measure;
-	bool f_mem;										// juste un indicateur de m??morisation pour reset_euler
-	Vector3 mem_euler;								// m??morisation angle : r??gularisation de l'angle avec une valeur pr??c??dente
+	bool f_mem;										// juste un indicateur de mémorisation pour reset_euler
+	Vector3 mem_euler;								// mémorisation angle : régularisation de l'angle avec une valeur précédente
 
 	// reglages des couples et impulsions
 	[Range(0f, 1000f)]
@@ -76,7 +76,7 @@ public class BikeMove : MonoBehaviour {
 	/////////////////////////////////////////////////////////////////////////////////////////////////
 	#region power-ups
 	
-	// dur??e de vie des diff??rents modes en M??TRES
+	// durée de vie des différents modes en MÈTRES
 	public float m_InvincibleDistance = 500f;
 	public float m_BoostDistance = 750f;
 	public float m_TeleportDistance = 750f;
@@ -117,12 +117,12 @@ public class BikeMove : MonoBehaviour {
 	internal float trail_alpha;									// utilise en transparence sur les re-apparitions, puis devient 1
 	float trail_alpha_mem = -1000f;								// valeur en cours de alpha sur la texture
 	Transform trail_transform;									// noeud des deux objets
-	internal bool trail_follows;								// autorisation de mise ?? jour du positionnement au vol
+	internal bool trail_follows;								// autorisation de mise à jour du positionnement au vol
 	
 	#endregion
 
 	/////////////////////////////////////////////////////////////////////////////////////////////////
-	public event Action OnTimeOut;		// activ??e par timeout
+	public event Action OnTimeOut;		// activée par timeout
 	
 	public event Action<string> MoveChanged;	// informe des changements de mouvements
 	public void raise_move_change(string message) {
@@ -509,7 +509,7 @@ public class BikeMove : MonoBehaviour {
 	
 	/// correcteur de position angulaire pour un rendering image par image
 	/// correction operant dans l'instance, ainsi que dans le stack
-	/// la fonction renvoie vrai d??s que l'??cart est ??loign?? de > ??cart ?? la consigne
+	/// la fonction renvoie vrai dès que l'écart est éloigné de > écart à la consigne
 	public bool correction(ConfigCorrection config) {
 		float dt = Time.fixedDeltaTime;
 		Vector3 euler = Euler;
@@ -574,7 +574,7 @@ public class BikeMove : MonoBehaviour {
 	}
 	#endregion
 
-	// corrige le "in place" un cap -- output dans result, rend true si l'??cart ?? la cible est > slowdownmargin
+	// corrige le "in place" un cap -- output dans result, rend true si l'écart à la cible est > slowdownmargin
 	bool corr_cap (float cap, Quaternion rot, out Quaternion result) {
 		Quaternion rot0 = m_body.rotation;
 		float cap0 = 2f * Mathf.Rad2Deg * Mathf.Atan2(rot0.y, rot0.w);
@@ -703,7 +703,7 @@ public class BikeMove : MonoBehaviour {
 			exit_special_mode();
 	}
 	
-	// trouve un transform par son nom (recherche profondeur abord??e par root)
+	// trouve un transform par son nom (recherche profondeur abordée par root)
 	static Transform find(Transform root, string name) {
 		if (root.name == name)
 			return root;
@@ -715,7 +715,7 @@ public class BikeMove : MonoBehaviour {
 		return null;
 	}
 	
-	// initialise les composant associ??s ?? l'effet bubble invincible
+	// initialise les composant associés à l'effet bubble invincible
 	void bubble_init() {
 		bubble_active = false;
 		bubble_object = GameObject.Find("FX invincible");
@@ -735,7 +735,7 @@ public class BikeMove : MonoBehaviour {
 			bubble_node.position = bubble_refnode.position;
 	}
 
-	// etat visibilit?? de l'effet invincible: bulle transparente autour du v??lo
+	// etat visibilité de l'effet invincible: bulle transparente autour du vélo
 	public bool Invincible {
 		get { return bubble_active; } 
 		set {
@@ -795,7 +795,7 @@ public class BikeMove : MonoBehaviour {
 			if (trail_object == null)
 				trail_init();
 			else if (value == f_flamme)
-				return;		// d??j?? OK
+				return;		// déjà OK
 			
 			f_flamme = value;
 			trail_sprite.SpriteSheet = trail_library.GetSpriteSheet(f_flamme? "Flammes": "Dust");
