@@ -5,7 +5,7 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// Builds, in code, just the objects a job looks up, as a scene would: inactive, fields set, then activated.
+// Builds, in code, just the objects a script looks up, as a scene would: inactive, fields set, then activated.
 static class Scene
 {
 	public static StringWriter Log;		// what the scripts logged since the scene began

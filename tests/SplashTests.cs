@@ -5,7 +5,7 @@ using Xunit;
 
 public class SplashTests
 {
-	// Job 1 on the player's own level 0: SplashLoader shows the load growing, then level 1 replaces the splash.
+	// On the player's own level 0: SplashLoader shows the load growing, then level 1 replaces the splash.
 	[Fact]
 	public void SplashShowsTheLoadGrowingThenLoadsTheMainLevel()
 	{
